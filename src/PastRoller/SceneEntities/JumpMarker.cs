@@ -1,0 +1,56 @@
+using PastRollerSharedContent;
+using PastRoller.Components.Sunburn;
+
+using Indiefreaks.Xna.Core;
+using Indiefreaks.Xna.Cameras;
+using Indiefreaks.Xna.Configuration;
+using Indiefreaks.Xna.Drm;
+using Indiefreaks.Xna.Input;
+using Indiefreaks.Xna.Particles;
+using Indiefreaks.Xna.Particles.App;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Content;
+using Microsoft.Xna.Framework.Graphics;
+using LannoRix.Extensions.SynapseGaming.LightingSystem.Rendering;
+using LannoRix.Extensions.Particles;
+using LannoRix.Extensions.SynapseGaming.LightingSystem.Management;
+using SynapseGaming.LightingSystem.Core;
+using SynapseGaming.LightingSystem.Culling;
+using SynapseGaming.LightingSystem.Editor;
+using SynapseGaming.LightingSystem.Lights;
+using SynapseGaming.LightingSystem.Management;
+using SynapseGaming.LightingSystem.Processors;
+using SynapseGaming.LightingSystem.Rendering;
+using SynapseGaming.LightingSystem.Shadows;
+
+namespace PastRoller.SceneEntities
+{
+    /// <summary>
+    /// A marker like a directional jump but it performs a vertical jump.
+    /// </summary>
+    [EditorCreatedObject()]
+    public class JumpMarker : Marker
+    {
+        /// <summary>
+        /// Constructor.
+        /// </summary>
+        public JumpMarker()
+        {
+            // Default value
+            PerfectPoints = 100;
+            // Hits scored as "almost" earn half the points of a perfect hit.
+            AlmostPoints = 50;
+            // Margin is assigned like the point values here as this marker's default setting; its
+            // unit is defined by the Marker base class.
+            Margin = 0.7f;
+            // Particle
+            _markerParticleTrigger.ParticleSystemIndex = 1;
+        }
+
+        public override Button GetInputButton()
+        {
+            // This marker is triggered by the A button, taken from GameApplication.PlayerInput.
+            return GameApplication.PlayerInput.Buttons.A;
+        }
+    }
+}

@@ -1,0 +1,29 @@
+using Indiefreaks.Xna.Input;
+using SynapseGaming.LightingSystem.Editor;
+
+namespace PastRoller.SceneEntities
+{
+    [EditorCreatedObject]
+    public class StartExpandMarker : StartMarker
+    {
+        public StartExpandMarker()
+            : base()
+        {
+            // Perfect and almost scores, the hit margin and the hold rate for this marker;
+            // particle system 2 is its effect.
+            PerfectPoints = 100;
+            AlmostPoints = 50;
+            Margin = 0.7f;
+            PointsPerSecond = 50;
+            _markerParticleTrigger.ParticleSystemIndex = 2;
+        }
+
+        /// <summary>
+        /// This marker is held with the B button.
+        /// </summary>
+        public override Button GetInputButton()
+        {
+            return GameApplication.PlayerInput.Buttons.B;
+        }
+    }
+}
