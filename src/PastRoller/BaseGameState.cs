@@ -509,7 +509,7 @@ namespace PastRoller
 
                         Application.FadeIn(Color.Black, 1f);
 
-                        _hudLayer.ActivateNarrationstartImage(Player.Lives);
+                        _hudLayer.ActivateNarrationStartImage(Player.Lives);
 
                         if (Player.Lives > 0)
                             ActivateNextButton();

@@ -1,9 +1,9 @@
-using AlveLor.Managers;
+using PastRoller.Managers;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Audio;
 using Indiefreaks.Xna.Core;
-namespace AlveLor.Game
+namespace PastRoller.Game
 {
 	/// <summary>
 	/// Sound that starts at a scheduled level time, with start and end times equal, and follows the

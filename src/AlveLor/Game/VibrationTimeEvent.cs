@@ -1,8 +1,8 @@
-using AlveLor.Managers;
+using PastRoller.Managers;
 using Microsoft.Xna.Framework;
 using Indiefreaks.Xna.Input;
 
-namespace AlveLor.Game
+namespace PastRoller.Game
 {
 	/// <summary>
 	/// Controller vibration fired by a time event on the left motor, the right motor, both, or

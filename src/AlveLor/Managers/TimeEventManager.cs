@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using SynapseGaming.LightingSystem.Core;
 using Microsoft.Xna.Framework;
 
-namespace AlveLor.Managers
+namespace PastRoller.Managers
 {
 	/// <summary>
 	/// Fires time events in order of start time while the level clock runs, and updates every event

@@ -5,7 +5,7 @@ using Indiefreaks.Xna.Core;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework;
 
-namespace AlveLor.UI
+namespace PastRoller.UI
 {
 	/// <summary>
 	/// High-score screen showing four levels side by side; moving sideways slides every image and

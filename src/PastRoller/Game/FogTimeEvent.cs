@@ -1,4 +1,3 @@
-using LannoRix.Game;
 using Indiefreaks.Xna.Core;
 using Indiefreaks.Xna.Rendering;
 using Indiefreaks.Xna.Rendering.Camera;

@@ -1,16 +1,13 @@
 using PastRoller.UI;
 
 using Indiefreaks.Xna.Core;
-using Indiefreaks.Xna.Configuration;
 using Indiefreaks.Xna.Input;
 using Indiefreaks.Xna.Rendering;
-using Indiefreaks.Xna.Versioning;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.GamerServices;
 using SynapseGaming.LightingSystem.Core;
-using SynapseGaming.LightingSystem.Management;
 
 
 namespace PastRoller.Layers

@@ -1,7 +1,6 @@
 using System;
 using PastRoller.UI;
 
-using Indiefreaks.Xna.Configuration;
 using Indiefreaks.Xna.Core;
 using Indiefreaks.Xna.Input;
 using Indiefreaks.Xna.Rendering;
@@ -9,7 +8,6 @@ using Indiefreaks.Xna.Rendering.Gui;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using SynapseGaming.LightingSystem.Core;
-using SynapseGaming.LightingSystem.Management;
 
 
 namespace PastRoller.Layers

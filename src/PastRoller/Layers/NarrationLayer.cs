@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
-using LannoRix.Game;
 using Indiefreaks.Xna.Core;
 using Indiefreaks.Xna.Rendering;
 using Microsoft.Xna.Framework;

@@ -1,9 +1,7 @@
 using System;
-using LannoRix.Game;
 using Indiefreaks.Xna.Core;
 using Indiefreaks.Xna.Rendering;
 using Indiefreaks.Xna.Rendering.Gui;
-using Indiefreaks.Xna.Rendering.Gui.Theming;
 using Microsoft.Xna.Framework.Content;
 using PastRoller.Game;
 using PastRoller.UI;

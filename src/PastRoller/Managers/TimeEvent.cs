@@ -2,7 +2,6 @@ using System;
 using Microsoft.Xna.Framework;
 using Indiefreaks.Xna;
 using Indiefreaks.Xna.Core;
-using Indiefreaks.Xna.Logging;
 
 namespace PastRoller.Managers
 {

@@ -2,26 +2,14 @@ using PastRollerSharedContent;
 using PastRoller.Components.Sunburn;
 
 using Indiefreaks.Xna.Core;
-using Indiefreaks.Xna.Cameras;
-using Indiefreaks.Xna.Configuration;
-using Indiefreaks.Xna.Drm;
 using Indiefreaks.Xna.Input;
-using Indiefreaks.Xna.Particles;
-using Indiefreaks.Xna.Particles.App;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
-using LannoRix.Extensions.SynapseGaming.LightingSystem.Rendering;
-using LannoRix.Extensions.Particles;
-using LannoRix.Extensions.SynapseGaming.LightingSystem.Management;
 using SynapseGaming.LightingSystem.Core;
-using SynapseGaming.LightingSystem.Culling;
 using SynapseGaming.LightingSystem.Editor;
 using SynapseGaming.LightingSystem.Lights;
-using SynapseGaming.LightingSystem.Management;
-using SynapseGaming.LightingSystem.Processors;
 using SynapseGaming.LightingSystem.Rendering;
-using SynapseGaming.LightingSystem.Shadows;
 
 namespace PastRoller.SceneEntities
 {

@@ -1,10 +1,8 @@
 using Indiefreaks.Xna.Core;
 using Indiefreaks.Xna.Rendering.Gui;
-using Indiefreaks.Xna.Rendering.Gui.Theming;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
-using PastRoller.Sound;
 using Application = Indiefreaks.Xna.Core.Application;
 
 namespace PastRoller.UI

@@ -1,13 +1,6 @@
 using System.Collections.Generic;
-using Indiefreaks.Xna.Config;
 using Indiefreaks.Xna.Core;
-using Indiefreaks.Xna.Effects.Pipeline;
-using Indiefreaks.Xna.Helpers;
-using Indiefreaks.Xna.LightMapping;
 using Indiefreaks.Xna.Rendering.Gui;
-using Indiefreaks.Xna.Rendering.Renderable;
-using Indiefreaks.Xna.Rendering.Renderer;
-using Indiefreaks.Xna.Rendering.LayerHosts;
 using Indiefreaks.Xna.Rendering;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;

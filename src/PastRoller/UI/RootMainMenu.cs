@@ -1,7 +1,6 @@
 using System;
 using Indiefreaks.Xna.Core;
 using Indiefreaks.Xna.Input;
-using Indiefreaks.Xna.Particles;
 using Indiefreaks.Xna.Rendering;
 using Indiefreaks.Xna.Rendering.Gui;
 using Microsoft.Xna.Framework;
@@ -178,7 +177,7 @@ namespace PastRoller.UI
         public void UpdateUnlockedContent()
         {
             // Any difficulty above StoryMode unlocks STORY+.
-            if (((GameApplication) Application.GameState.Application).SaveGame.Difficulty > DifficultyLevel.StoryMode)
+            if (((GameApplication) Application.GameState.Application).SaveGame.Difficulty > Difficulty.Normal)
             {
                 _storyPlusMenuItemUnlocked.IsVisible = true;
                 _storyPlusMenuItemLocked.IsVisible = false;
@@ -414,7 +413,7 @@ namespace PastRoller.UI
             _storyPlusMenuItemLocked.Y = 300;
             // This shows only one STORY+ entry and never hides the other; UpdateUnlockedContent
             // sets both.
-            if (((GameApplication) Application.GameState.Application).SaveGame.Difficulty > DifficultyLevel.StoryMode)
+            if (((GameApplication) Application.GameState.Application).SaveGame.Difficulty > Difficulty.Normal)
             {
                 _storyPlusMenuItemUnlocked.IsVisible = true;
             }

@@ -1,9 +1,5 @@
-using Indiefreaks.Xna.Config;
 using Indiefreaks.Xna.Core;
 using Indiefreaks.Xna.Rendering.Gui;
-using Indiefreaks.Xna.Rendering.LayerHosts;
-using Indiefreaks.Xna.Rendering.Renderable;
-using Indiefreaks.Xna.Rendering.Renderer;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.GamerServices;

@@ -2,12 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.Serialization;
 using PastRoller.Managers;
-using PastRoller.Managers.Sunburn;
-using Indiefreaks.Xna.Configuration;
 using Indiefreaks.Xna.Core;
 using Indiefreaks.Xna.Input;
 using Indiefreaks.Xna.Sessions;
-using Indiefreaks.Xna.Drm;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
@@ -15,15 +12,14 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.GamerServices;
 using SynapseGaming.LightingSystem.Core;
 using SynapseGaming.LightingSystem.Editor;
-using SynapseGaming.LightingSystem.Effects;
 using SynapseGaming.LightingSystem.Rendering;
 using SynapseGaming.LightingSystem.Serialization;
 using SynapseGaming.LightingSystem.Components;
 using PastRoller.Game;
 using PastRollerSharedContent;
+using TimeEvent = PastRollerSharedContent.TimeEvent;
 using SynapseGaming.LightingSystem.Lights;
 using LannoRix.Utils;
-using SynapseGaming.LightingSystem.Management;
 
 namespace PastRoller.Components.Sunburn
 {

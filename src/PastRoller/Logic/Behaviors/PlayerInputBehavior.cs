@@ -1,7 +1,6 @@
 using Indiefreaks.Xna.Core;
 using Indiefreaks.Xna.Input;
 using Indiefreaks.Xna.Logic;
-using Indiefreaks.Xna.Logic.Command;
 using SynapseGaming.LightingSystem.Components;
 
 namespace PastRoller.Logic.Behaviors

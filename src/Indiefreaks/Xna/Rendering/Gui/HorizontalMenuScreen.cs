@@ -5,7 +5,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using SynapseGaming.LightingSystem.Rendering;
 using Indiefreaks.Xna.Input;
-using AlveLor;
+using PastRoller;
 
 namespace Indiefreaks.Xna.Rendering.Gui
 {

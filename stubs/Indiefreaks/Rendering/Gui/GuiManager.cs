@@ -1,0 +1,128 @@
+// Stand-in for the Indiefreaks Game Framework (IGF): the SunBurn manager that runs and draws the GUI screens.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Indiefreaks.Xna.Core;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Content;
+using Microsoft.Xna.Framework.Graphics;
+using SynapseGaming.LightingSystem.Core;
+
+namespace Indiefreaks.Xna.Rendering.Gui
+{
+    public interface IGuiManager : IUpdatableManager
+    {
+        void AddScreen(Screen screen);
+
+        void RemoveScreen(Screen screen);
+
+        /// <summary>
+        /// Draws the visible screens over the scene; called by Application's Draw.
+        /// </summary>
+        void Render(GameTime gameTime);
+    }
+
+    /// <summary>
+    /// Keeps screens in the order they were added: focused visible screens get the input, every screen
+    /// is updated, and the visible ones are drawn in that order.
+    /// </summary>
+    public class GuiManager : IGuiManager
+    {
+        private readonly List<Screen> _screens = new List<Screen>();
+        private readonly IContentCatalogue _catalogue = new Catalogue();
+        private readonly IManagerServiceProvider _sceneInterface;
+        private SpriteBatch _spriteBatch;
+
+        public GuiManager(IManagerServiceProvider sceneInterface)
+        {
+            _sceneInterface = sceneInterface;
+        }
+
+        public Type ManagerType
+        {
+            get { return typeof(IGuiManager); }
+        }
+
+        public IManagerServiceProvider OwnerSceneInterface
+        {
+            get { return _sceneInterface; }
+        }
+
+        public int ManagerProcessOrder { get; set; }
+
+        /// <summary>
+        /// Adds the screen, loading its content first when some of its controls are not loaded yet.
+        /// </summary>
+        public void AddScreen(Screen screen)
+        {
+            if (screen.Controls.Any(control => control.RenderTarget == null))
+            {
+                var host = screen as IContentHost;
+                if (host != null)
+                    host.LoadContent(_catalogue, Application.Instance.Content);
+                else
+                    foreach (var control in screen.Controls.Where(control => control.RenderTarget == null).ToArray())
+                        _catalogue.Add(control);
+            }
+            _screens.Add(screen);
+        }
+
+        public void RemoveScreen(Screen screen)
+        {
+            _screens.Remove(screen);
+        }
+
+        public void Update(GameTime gameTime)
+        {
+            // The focused screens are picked first, so a screen focused by this frame's input waits for the next.
+            var screens = _screens.ToArray();
+            foreach (var screen in screens.Where(screen => screen.IsVisible && screen.HasFocus).ToArray())
+            {
+                if (screen.HasFocus)
+                    screen.HandleInput(screen.PlayerInput ?? Application.Input.GetPlayerInput(PlayerIndex.One), gameTime);
+            }
+            foreach (var screen in screens)
+                screen.Update(gameTime);
+        }
+
+        public void Render(GameTime gameTime)
+        {
+            var device = Application.Instance.GraphicsDevice;
+            // Controls draw into their own render targets; the back buffer must keep the scene meanwhile.
+            device.PresentationParameters.RenderTargetUsage = RenderTargetUsage.PreserveContents;
+            if (_spriteBatch == null)
+                _spriteBatch = new SpriteBatch(device);
+
+            foreach (var screen in _screens.Where(screen => screen.IsVisible).ToArray())
+            {
+                screen.Refresh(device);
+                ((IGuiElement)screen).Render(_spriteBatch);
+            }
+        }
+
+        public void Unload()
+        {
+            Clear();
+        }
+
+        public void ApplyPreferences(ISystemPreferences preferences)
+        {
+        }
+
+        public void Clear()
+        {
+            _screens.Clear();
+        }
+
+        /// <summary>
+        /// The catalogue a screen's content is loaded through: it loads each added host at once.
+        /// </summary>
+        private sealed class Catalogue : IContentCatalogue
+        {
+            public void Add(IContentHost host)
+            {
+                host.LoadContent(this, Application.Instance.Content);
+            }
+        }
+    }
+}
