@@ -28,6 +28,13 @@ namespace PastRoller.Tests
             Frame();
         }
 
+        /// <summary>Loads a state the way the game does and waits until it is the active, loaded one.</summary>
+        public void LoadGameState(Indiefreaks.Xna.Core.GameState state)
+        {
+            Game.LoadGameState(state);
+            RunUntil(() => Indiefreaks.Xna.Core.Application.GameState == state && state.IsLoadingComplete, state.GetType().Name);
+        }
+
         public void Frame()
         {
             Game.RunOneFrame();
