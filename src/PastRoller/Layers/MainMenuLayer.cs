@@ -146,6 +146,7 @@ namespace PastRoller.Layers
             _rootMainMenu.UpdateUnlockedContent();
             _storyMenu.UpdateUnlockedLevels();
             _storyPlusMenu.UpdateUnlockedLevels();
+            _highScoresMenu.RefreshScores();
         }
 
         /// <summary>

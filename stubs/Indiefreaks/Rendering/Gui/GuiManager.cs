@@ -23,8 +23,8 @@ namespace Indiefreaks.Xna.Rendering.Gui
     }
 
     /// <summary>
-    /// Keeps screens in the order they were added: focused visible screens get the input, every screen
-    /// is updated, and the visible ones are drawn in that order.
+    /// Keeps screens in the order they were added: focused visible screens get the input, and the visible
+    /// ones are updated and drawn in that order.
     /// </summary>
     public class GuiManager : IGuiManager
     {
@@ -81,7 +81,7 @@ namespace Indiefreaks.Xna.Rendering.Gui
                 if (screen.HasFocus)
                     screen.HandleInput(screen.PlayerInput ?? Application.Input.GetPlayerInput(PlayerIndex.One), gameTime);
             }
-            foreach (var screen in screens)
+            foreach (var screen in screens.Where(screen => screen.IsVisible))
                 screen.Update(gameTime);
         }
 
