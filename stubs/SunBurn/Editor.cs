@@ -21,10 +21,8 @@ namespace SynapseGaming.LightingSystem.Editor
     {
         public EditorPropertyAttribute(bool visible)
         {
-            Visible = visible;
         }
 
-        public bool Visible { get; private set; }
         public string Description { get; set; }
         public string ToolTipText { get; set; }
         public ControlType ControlType { get; set; }
@@ -35,16 +33,7 @@ namespace SynapseGaming.LightingSystem.Editor
     {
         public EditorNumberPadOptionsAttribute(int decimals, float minimum, float maximum, float step)
         {
-            Decimals = decimals;
-            Minimum = minimum;
-            Maximum = maximum;
-            Step = step;
         }
-
-        public int Decimals { get; private set; }
-        public float Minimum { get; private set; }
-        public float Maximum { get; private set; }
-        public float Step { get; private set; }
     }
 }
 

@@ -24,7 +24,7 @@ namespace SynapseGaming.LightingSystem.Rendering
 
     public class ObjectManager : IObjectManager
     {
-        private readonly List<SceneEntity> _entities = new List<SceneEntity>();
+        protected readonly List<SceneEntity> _entities = new List<SceneEntity>();
 
         public ObjectManager(IManagerServiceProvider sceneInterface)
         {

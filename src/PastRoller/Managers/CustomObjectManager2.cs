@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using SynapseGaming.LightingSystem.Core;
 using SynapseGaming.LightingSystem.Rendering;
 
@@ -9,26 +8,9 @@ namespace PastRoller.Managers
     /// </summary>
     public class CustomObjectManager2 : ObjectManager
     {
-        private readonly List<SceneEntity> _entities = new List<SceneEntity>();
-
         public CustomObjectManager2(SceneInterface sceneInterface)
             : base(sceneInterface)
         {
-        }
-
-        public override void Submit(ISceneEntity entity)
-        {
-            base.Submit(entity);
-
-            if (!_entities.Contains((SceneEntity)entity))
-                _entities.Add((SceneEntity)entity);
-        }
-
-        public override void Remove(ISceneEntity entity)
-        {
-            _entities.Remove((SceneEntity)entity);
-
-            base.Remove(entity);
         }
 
         /// <summary>
