@@ -771,6 +771,8 @@ namespace PastRoller
 
         private void ShowScoring()
         {
+            Application.FadeIn(Color.Black, 1f);
+
             _hudLayer.ActivateScoring();
 
             ActivateNextButton();
