@@ -163,7 +163,8 @@ namespace PastRoller.Tests
             Assert.Equal(4, player.Lives);
             Assert.Equal(0, player.ConsecutiveSuccess);
 
-            // An end marker completes only while the start marker's button is held; releasing it early costs a heart.
+            // An end marker completes only while the start marker's button is held; the held section is one action:
+            // one step of the gauge, and releasing early or missing the start marker costs one heart.
             var end = Submit(new EndShrinkMarker(), 0);
             _game.Press(Keys.X);
             Assert.Equal(State.Waiting, end.State);
@@ -174,10 +175,17 @@ namespace PastRoller.Tests
             Assert.Equal(State.Perfect, end.State);
             Assert.True(player.Points - before >= 250);
             Assert.Equal(4, player.Lives);
+            Assert.Equal(1, player.ConsecutiveSuccess);
             Submit(new StartShrinkMarker(), 0);
             _game.Press(Keys.X);
             Assert.False(player.OnTrail);
             Assert.Equal(3, player.Lives);
+            Submit(new StartShrinkMarker(), 10);
+            var untouchedEnd = Submit(new EndShrinkMarker(), 12);
+            level.PlayerBall.World = Matrix.CreateTranslation(30, 1, 0);
+            _game.Frame();
+            Assert.Equal(State.Miss, untouchedEnd.State);
+            Assert.Equal(2, player.Lives);
             Assert.False(GameApplication.IsPaused);
 
             // Losing the last heart ends the game only in Plus difficulty; the game over menu retries.

@@ -6,7 +6,8 @@ namespace PastRoller.SceneEntities
 {
     /// <summary>
     /// Closes the trail of a start marker: it completes when the ball reaches it while the start
-    /// marker's button is still held, and banks the trail's live points.
+    /// marker's button is still held, and banks the trail's live points. The start marker counts the
+    /// action: the end marker adds no success, and passed without the trail it costs no heart.
     /// </summary>
     public abstract class EndMarker : Marker
     {

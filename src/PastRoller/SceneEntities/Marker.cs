@@ -93,8 +93,8 @@ namespace PastRoller.SceneEntities
         }
 
         /// <summary>
-        /// Grades the hit, banks the marker's points with the live points, counts a success and
-        /// shows the feed.
+        /// Grades the hit, banks the marker's points with the live points, counts a success (an end
+        /// marker's start marker counted it) and shows the feed.
         /// </summary>
         public virtual void CompleteMarker(Vector3 position)
         {
@@ -107,7 +107,8 @@ namespace PastRoller.SceneEntities
 
             gameState.Player.LivePoints += ComputePoints();
             gameState.Player.BankLivePoints();
-            gameState.Player.AddSucess();
+            if (!(this is EndMarker))
+                gameState.Player.AddSucess();
 
             BlinkMarker(0.05f);
             TerminateParticles();
@@ -120,7 +121,8 @@ namespace PastRoller.SceneEntities
 
             State = MarkerState.Miss;
             TerminateParticles();
-            gameState.Player.ResetSucess();
+            if (!(this is EndMarker))
+                gameState.Player.ResetSucess();
             gameState.ActivateFeed(State);
         }
 
