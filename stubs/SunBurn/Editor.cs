@@ -60,19 +60,10 @@ namespace SynapseGaming.LightingSystem.Serialization
     public static class SerializationHelper
     {
         /// <summary>
-        /// Sets the field from the key's value; a missing key leaves the field as it is (every call
-        /// passes optional true).
+        /// Leaves the field as it is: no scene file is read, so nothing calls SetObjectData.
         /// </summary>
         public static void DeserializeField<T>(ref T field, SerializationInfo info, string key, bool optional)
         {
-            foreach (var entry in info)
-            {
-                if (entry.Name == key)
-                {
-                    field = (T) info.GetValue(key, typeof(T));
-                    return;
-                }
-            }
         }
     }
 }

@@ -28,15 +28,12 @@ namespace SynapseGaming.LightingSystem.Rendering
 
         public ObjectManager(IManagerServiceProvider sceneInterface)
         {
-            OwnerSceneInterface = sceneInterface;
         }
 
         public Type ManagerType
         {
             get { return typeof(IObjectManager); }
         }
-
-        public IManagerServiceProvider OwnerSceneInterface { get; private set; }
 
         public int ManagerProcessOrder { get; set; }
 
@@ -93,10 +90,6 @@ namespace SynapseGaming.LightingSystem.Rendering
         public void Unload()
         {
             Clear();
-        }
-
-        public void ApplyPreferences(ISystemPreferences preferences)
-        {
         }
 
         public virtual void Clear()

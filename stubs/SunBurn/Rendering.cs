@@ -1,7 +1,6 @@
 // Stand-in for SunBurn (SynapseGaming.LightingSystem.Rendering): the rendering system type, the
-// splash screen flag and the post-process manager, which only keeps the processors added.
+// splash screen flag and the post-process manager, which does nothing with the processors added.
 using System;
-using System.Collections.Generic;
 using SynapseGaming.LightingSystem.Core;
 
 namespace SynapseGaming.LightingSystem.Rendering
@@ -22,11 +21,8 @@ namespace SynapseGaming.LightingSystem.Rendering
 
     public class PostProcessManager : IManagerService
     {
-        private readonly List<HighDynamicRangePostProcessor> _postProcessors = new List<HighDynamicRangePostProcessor>();
-
         public PostProcessManager(IManagerServiceProvider sceneInterface)
         {
-            OwnerSceneInterface = sceneInterface;
         }
 
         public Type ManagerType
@@ -34,13 +30,10 @@ namespace SynapseGaming.LightingSystem.Rendering
             get { return typeof(PostProcessManager); }
         }
 
-        public IManagerServiceProvider OwnerSceneInterface { get; private set; }
-
         public int ManagerProcessOrder { get; set; }
 
         public void AddPostProcessor(HighDynamicRangePostProcessor postProcessor)
         {
-            _postProcessors.Add(postProcessor);
         }
 
         public void Unload()
@@ -48,13 +41,8 @@ namespace SynapseGaming.LightingSystem.Rendering
             Clear();
         }
 
-        public void ApplyPreferences(ISystemPreferences preferences)
-        {
-        }
-
         public void Clear()
         {
-            _postProcessors.Clear();
         }
     }
 }

@@ -168,7 +168,7 @@ namespace SynapseGaming.LightingSystem.Rendering
     }
 
     /// <summary>
-    /// A mesh effect that keeps the values set on its named parameters (MonoGame's Effect needs
+    /// A mesh effect whose named parameters take values and keep none (MonoGame's Effect needs
     /// compiled shader bytecode).
     /// </summary>
     public class MeshEffect
@@ -183,30 +183,16 @@ namespace SynapseGaming.LightingSystem.Rendering
 
     public class MeshEffectParameterCollection
     {
-        private readonly Dictionary<string, MeshEffectParameter> _parameters = new Dictionary<string, MeshEffectParameter>();
-
         public MeshEffectParameter this[string name]
         {
-            get
-            {
-                MeshEffectParameter parameter;
-                if (!_parameters.TryGetValue(name, out parameter))
-                {
-                    parameter = new MeshEffectParameter();
-                    _parameters.Add(name, parameter);
-                }
-                return parameter;
-            }
+            get { return new MeshEffectParameter(); }
         }
     }
 
     public class MeshEffectParameter
     {
-        public object Value { get; private set; }
-
         public void SetValue(Texture2D value)
         {
-            Value = value;
         }
     }
 }

@@ -15,10 +15,8 @@ namespace SynapseGaming.LightingSystem.Core
     public interface IManagerService
     {
         Type ManagerType { get; }
-        IManagerServiceProvider OwnerSceneInterface { get; }
         int ManagerProcessOrder { get; set; }
         void Unload();
-        void ApplyPreferences(ISystemPreferences preferences);
         void Clear();
     }
 
@@ -145,14 +143,11 @@ namespace SynapseGaming.LightingSystem.Core
     {
         public AudioManager(IManagerServiceProvider sceneInterface)
         {
-            OwnerSceneInterface = sceneInterface;
         }
 
         public Type ManagerType => typeof(AudioManager);
-        public IManagerServiceProvider OwnerSceneInterface { get; private set; }
         public int ManagerProcessOrder { get; set; }
         public void Unload() { }
-        public void ApplyPreferences(ISystemPreferences preferences) { }
         public void Clear() { }
     }
 
@@ -160,14 +155,11 @@ namespace SynapseGaming.LightingSystem.Core
     {
         public AvatarManager(IManagerServiceProvider sceneInterface)
         {
-            OwnerSceneInterface = sceneInterface;
         }
 
         public Type ManagerType => typeof(AvatarManager);
-        public IManagerServiceProvider OwnerSceneInterface { get; private set; }
         public int ManagerProcessOrder { get; set; }
         public void Unload() { }
-        public void ApplyPreferences(ISystemPreferences preferences) { }
         public void Clear() { }
     }
 }

@@ -1,6 +1,5 @@
 // Stand-in for sgMotion (the SunBurn skinned-animation plugin): the plugin type and the animation
-// component the game adds to its animated scene objects. It keeps the animation asked for; nothing
-// is animated.
+// component the game adds to its animated scene objects. Nothing is animated.
 using SynapseGaming.LightingSystem.Components;
 using SynapseGaming.LightingSystem.Rendering;
 
@@ -12,14 +11,8 @@ namespace sgMotionPlugin
 
     public class sgMotionAnimationComponent : BaseComponentManualSerialization<ISceneEntity>
     {
-        public string AnimationName { get; private set; }
-
-        public bool Loop { get; private set; }
-
         public void PlayAnimation(string animationName, bool loop)
         {
-            AnimationName = animationName;
-            Loop = loop;
         }
     }
 }

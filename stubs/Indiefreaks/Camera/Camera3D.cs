@@ -22,7 +22,7 @@ namespace Indiefreaks.Xna.Rendering.Camera
     }
 
     /// <summary>
-    /// Follows its target's translation plus the offsets, on the axes ChaseCoords leaves at 1.
+    /// Holds the values set; nothing moves it.
     /// </summary>
     public class ChaseCamera3D : Camera3D
     {
@@ -30,7 +30,7 @@ namespace Indiefreaks.Xna.Rendering.Camera
         {
         }
 
-        public float Stiffness { get; set; } = 1800f;
+        public float Stiffness { get; set; }
 
         public ISceneEntity TargetEntity { get; set; }
 
@@ -38,16 +38,6 @@ namespace Indiefreaks.Xna.Rendering.Camera
 
         public Vector3 TargetPositionOffset { get; } = Vector3.Zero;
 
-        public Vector3 ChaseCoords { get; set; } = Vector3.One;
-
-        internal void Follow()
-        {
-            if (TargetEntity == null)
-                return;
-
-            Vector3 target = TargetEntity.World.Translation;
-            Position += (target + DesiredPositionOffset - Position) * ChaseCoords;
-            TargetPosition += (target + TargetPositionOffset - TargetPosition) * ChaseCoords;
-        }
+        public Vector3 ChaseCoords { get; set; }
     }
 }

@@ -1,11 +1,10 @@
 // Stand-in for the Indiefreaks Game Framework (IGF): the camera manager of the SunBurn scene.
 using System;
-using Microsoft.Xna.Framework;
 using SynapseGaming.LightingSystem.Core;
 
 namespace Indiefreaks.Xna.Rendering.Camera
 {
-    public interface ICameraManager : IUpdatableManager
+    public interface ICameraManager : IManagerService
     {
         ICamera ActiveCamera { get; }
 
@@ -13,15 +12,12 @@ namespace Indiefreaks.Xna.Rendering.Camera
     }
 
     /// <summary>
-    /// The submitted camera becomes the active one; a chase camera is moved each update.
+    /// The submitted camera becomes the active one.
     /// </summary>
     public class CameraManager : ICameraManager
     {
-        private readonly IManagerServiceProvider _sceneInterface;
-
         public CameraManager(IManagerServiceProvider sceneInterface)
         {
-            _sceneInterface = sceneInterface;
         }
 
         public ICamera ActiveCamera { get; private set; }
@@ -31,11 +27,6 @@ namespace Indiefreaks.Xna.Rendering.Camera
             get { return typeof(ICameraManager); }
         }
 
-        public IManagerServiceProvider OwnerSceneInterface
-        {
-            get { return _sceneInterface; }
-        }
-
         public int ManagerProcessOrder { get; set; }
 
         public void Submit(ICamera camera)
@@ -43,16 +34,7 @@ namespace Indiefreaks.Xna.Rendering.Camera
             ActiveCamera = camera;
         }
 
-        public void Update(GameTime gameTime)
-        {
-            (ActiveCamera as ChaseCamera3D)?.Follow();
-        }
-
         public void Unload()
-        {
-        }
-
-        public void ApplyPreferences(ISystemPreferences preferences)
         {
         }
 

@@ -10,22 +10,15 @@ namespace Indiefreaks.Xna.Rendering.Particles
     /// </summary>
     public class ParticleSystemManager : IManagerService
     {
-        private readonly IManagerServiceProvider _sceneInterface;
         internal readonly List<ParticleSystem> ParticleSystems = new List<ParticleSystem>();
 
         public ParticleSystemManager(IManagerServiceProvider sceneInterface)
         {
-            _sceneInterface = sceneInterface;
         }
 
         public Type ManagerType
         {
             get { return typeof(ParticleSystemManager); }
-        }
-
-        public IManagerServiceProvider OwnerSceneInterface
-        {
-            get { return _sceneInterface; }
         }
 
         public int ManagerProcessOrder { get; set; }
@@ -36,10 +29,6 @@ namespace Indiefreaks.Xna.Rendering.Particles
         }
 
         public void Unload()
-        {
-        }
-
-        public void ApplyPreferences(ISystemPreferences preferences)
         {
         }
 

@@ -23,13 +23,12 @@ namespace Indiefreaks.Xna.Rendering
         }
 
         /// <summary>
-        /// Counts the time shown; A or Start ends the display early.
+        /// Counts the time shown.
         /// </summary>
         public override void BeginDraw(GameTime gameTime)
         {
-            var buttons = Application.Input.GetPlayerInput(PlayerIndex.One).Buttons;
             _elapsed += (float)gameTime.ElapsedGameTime.TotalSeconds;
-            if (_elapsed >= Duration || buttons.A.IsPressed || buttons.Start.IsPressed)
+            if (_elapsed >= Duration)
                 SplashScreen.DisplayComplete = true;
         }
 

@@ -2,7 +2,6 @@
 using System;
 using Indiefreaks.Xna.Core;
 using Microsoft.Xna.Framework;
-using SynapseGaming.LightingSystem.Core;
 
 namespace Indiefreaks.Xna.Sessions.Live
 {
@@ -25,11 +24,6 @@ namespace Indiefreaks.Xna.Sessions.Live
         public Type ManagerType
         {
             get { return typeof(ISessionManager); }
-        }
-
-        public IManagerServiceProvider OwnerSceneInterface
-        {
-            get { return Application.SunBurn; }
         }
 
         public int ManagerProcessOrder { get; set; }
@@ -74,24 +68,19 @@ namespace Indiefreaks.Xna.Sessions.Live
         }
 
         /// <summary>
-        /// Signs out the player on that pad and raises PlayerLogoff for it.
+        /// Signs out the player on that pad and raises PlayerLogoff for it; a pad nobody signed in on changes nothing.
         /// </summary>
         public void SignOut(PlayerIndex playerIndex)
         {
             var player = SessionManager.PlayerOne;
-            if (player != null && player.Input.PlayerIndex == playerIndex)
-                SessionManager.PlayerOne = null;
-            else
-                player = new IdentifiedPlayer(Application.Input.GetPlayerInput(playerIndex), Environment.UserName);
+            if (player == null || player.Input.PlayerIndex != playerIndex)
+                return;
+            SessionManager.PlayerOne = null;
             PlayerLogoff?.Invoke(this, new IdentifiedPlayerEventArgs(player));
         }
 
         // The identified player and the session outlive the scene, which is cleared between game states.
         public void Unload()
-        {
-        }
-
-        public void ApplyPreferences(ISystemPreferences preferences)
         {
         }
 

@@ -101,14 +101,5 @@ namespace Indiefreaks.Xna.Rendering.Gui
                 spriteBatch.DrawString(skin.Font, _text, -skin.TextOffset * Scale, skin.TextColor, 0f, Vector2.Zero, Scale,
                                        SpriteEffects.None, 0f);
         }
-
-        public override Control Clone()
-        {
-            return new Button(Normal.FontPath, _text)
-                       {
-                           Normal = Normal, Selected = Selected, X = X, Y = Y, Scale = Scale, Rotation = Rotation,
-                           Origin = Origin, IsVisible = IsVisible
-                       };
-        }
     }
 }

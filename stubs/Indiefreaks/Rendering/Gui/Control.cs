@@ -15,7 +15,6 @@ namespace Indiefreaks.Xna.Rendering.Gui
     public abstract class Control : IGuiElement, IContentHost
     {
         protected RenderTarget2D _renderTarget2D;
-        private bool _invalidated;
 
         protected Control()
         {
@@ -73,20 +72,17 @@ namespace Indiefreaks.Xna.Rendering.Gui
         }
 
         /// <summary>
-        /// Makes the next refresh build the render target anew.
+        /// Nothing to do: the controls are drawn into their render targets each frame.
         /// </summary>
         public void Invalidate()
         {
-            _invalidated = true;
         }
 
         /// <summary>
-        /// Input given to the controls of a screen that is not a menu: A clicks.
+        /// A control gets no input of its own: every screen with focus is a menu, which clicks its focused control.
         /// </summary>
         public virtual void HandleInput(PlayerInput input, GameTime gameTime)
         {
-            if (input.Buttons.A.IsReleased)
-                OnClicked();
         }
 
         public virtual void OnClicked()
@@ -133,7 +129,6 @@ namespace Indiefreaks.Xna.Rendering.Gui
             if (_renderTarget2D != null)
                 _renderTarget2D.Dispose();
             _renderTarget2D = new RenderTarget2D(device, Math.Max(1, Width), Math.Max(1, Height));
-            _invalidated = false;
         }
 
         /// <summary>
@@ -143,7 +138,13 @@ namespace Indiefreaks.Xna.Rendering.Gui
         {
         }
 
-        public abstract Control Clone();
+        /// <summary>
+        /// A shallow copy; only the game's AnimatedImage overrides it.
+        /// </summary>
+        public virtual Control Clone()
+        {
+            return (Control)MemberwiseClone();
+        }
 
         public abstract void LoadContent(IContentCatalogue catalogue, ContentManager manager);
 
@@ -152,7 +153,7 @@ namespace Indiefreaks.Xna.Rendering.Gui
         void IGuiElement.Refresh(GraphicsDevice device)
         {
             Refresh(device);
-            if (_invalidated || _renderTarget2D == null || _renderTarget2D.Width != Math.Max(1, Width) ||
+            if (_renderTarget2D == null || _renderTarget2D.Width != Math.Max(1, Width) ||
                 _renderTarget2D.Height != Math.Max(1, Height))
                 PrepareRenderTarget(device);
         }

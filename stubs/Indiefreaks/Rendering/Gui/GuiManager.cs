@@ -29,13 +29,10 @@ namespace Indiefreaks.Xna.Rendering.Gui
     public class GuiManager : IGuiManager
     {
         private readonly List<Screen> _screens = new List<Screen>();
-        private readonly IContentCatalogue _catalogue = new Catalogue();
-        private readonly IManagerServiceProvider _sceneInterface;
         private SpriteBatch _spriteBatch;
 
         public GuiManager(IManagerServiceProvider sceneInterface)
         {
-            _sceneInterface = sceneInterface;
         }
 
         public Type ManagerType
@@ -43,27 +40,10 @@ namespace Indiefreaks.Xna.Rendering.Gui
             get { return typeof(IGuiManager); }
         }
 
-        public IManagerServiceProvider OwnerSceneInterface
-        {
-            get { return _sceneInterface; }
-        }
-
         public int ManagerProcessOrder { get; set; }
 
-        /// <summary>
-        /// Adds the screen, loading its content first when some of its controls are not loaded yet.
-        /// </summary>
         public void AddScreen(Screen screen)
         {
-            if (screen.Controls.Any(control => control.RenderTarget == null))
-            {
-                var host = screen as IContentHost;
-                if (host != null)
-                    host.LoadContent(_catalogue, Application.Instance.Content);
-                else
-                    foreach (var control in screen.Controls.Where(control => control.RenderTarget == null).ToArray())
-                        _catalogue.Add(control);
-            }
             _screens.Add(screen);
         }
 
@@ -105,24 +85,9 @@ namespace Indiefreaks.Xna.Rendering.Gui
             Clear();
         }
 
-        public void ApplyPreferences(ISystemPreferences preferences)
-        {
-        }
-
         public void Clear()
         {
             _screens.Clear();
-        }
-
-        /// <summary>
-        /// The catalogue a screen's content is loaded through: it loads each added host at once.
-        /// </summary>
-        private sealed class Catalogue : IContentCatalogue
-        {
-            public void Add(IContentHost host)
-            {
-                host.LoadContent(this, Application.Instance.Content);
-            }
         }
     }
 }

@@ -43,14 +43,5 @@ namespace Indiefreaks.Xna.Rendering.Gui
         {
             spriteBatch.Draw(Texture, new Rectangle(0, 0, Width, Height), Color);
         }
-
-        public override Control Clone()
-        {
-            return new Image(_texturePath)
-                       {
-                           Texture = Texture, Color = Color, X = X, Y = Y, Scale = Scale, Rotation = Rotation,
-                           Origin = Origin, IsVisible = IsVisible
-                       };
-        }
     }
 }

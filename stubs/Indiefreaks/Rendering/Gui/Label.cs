@@ -55,15 +55,6 @@ namespace Indiefreaks.Xna.Rendering.Gui
             spriteBatch.DrawString(Font, _text, Vector2.Zero, TextColor, 0f, Vector2.Zero, Scale, SpriteEffects.None, 0f);
         }
 
-        public override Control Clone()
-        {
-            return new Label(_fontPath, _text)
-                       {
-                           Font = Font, TextColor = TextColor, X = X, Y = Y, Scale = Scale, Rotation = Rotation,
-                           Origin = Origin, IsVisible = IsVisible
-                       };
-        }
-
         private void Measure()
         {
             if (Font == null)

@@ -61,11 +61,6 @@ namespace Indiefreaks.Xna.Rendering.Gui
         /// </summary>
         public float InputSensibility { get; private set; }
 
-        internal IList<Control> Controls
-        {
-            get { return _controls; }
-        }
-
         public void SetFocus()
         {
             HasFocus = true;
@@ -130,13 +125,6 @@ namespace Indiefreaks.Xna.Rendering.Gui
             {
                 if (BackButtonPressed != null)
                     BackButtonPressed(this, EventArgs.Empty);
-            }
-
-            if (!IsMenu)
-            {
-                foreach (var control in _controls.Where(control => control.IsVisible).ToArray())
-                    control.HandleInput(input, gameTime);
-                return;
             }
 
             var controls = FocusableControls().ToList();
