@@ -11,6 +11,11 @@ namespace PastRoller.SceneEntities
     /// </summary>
     public abstract class EndMarker : Marker
     {
+        protected override bool CountsAction
+        {
+            get { return false; }
+        }
+
         protected override bool IsInputTriggered(Player player)
         {
             return player.OnTrail && GetInputButton().IsDown;

@@ -43,6 +43,14 @@ namespace PastRoller.SceneEntities
 
         public MarkerState State { get; private set; }
 
+        /// <summary>
+        /// Whether a hit adds a success and a miss costs a heart.
+        /// </summary>
+        protected virtual bool CountsAction
+        {
+            get { return true; }
+        }
+
         protected Marker()
         {
             UpdateType = UpdateType.PerFrame;
@@ -93,8 +101,8 @@ namespace PastRoller.SceneEntities
         }
 
         /// <summary>
-        /// Grades the hit, banks the marker's points with the live points, counts a success (an end
-        /// marker's start marker counted it) and shows the feed.
+        /// Grades the hit, banks the marker's points with the live points, counts a success and shows
+        /// the feed.
         /// </summary>
         public virtual void CompleteMarker(Vector3 position)
         {
@@ -107,7 +115,7 @@ namespace PastRoller.SceneEntities
 
             gameState.Player.LivePoints += ComputePoints();
             gameState.Player.BankLivePoints();
-            if (!(this is EndMarker))
+            if (CountsAction)
                 gameState.Player.AddSucess();
 
             BlinkMarker(0.05f);
@@ -121,7 +129,7 @@ namespace PastRoller.SceneEntities
 
             State = MarkerState.Miss;
             TerminateParticles();
-            if (!(this is EndMarker))
+            if (CountsAction)
                 gameState.Player.ResetSucess();
             gameState.ActivateFeed(State);
         }
