@@ -74,12 +74,11 @@ namespace Indiefreaks.Xna.Rendering.Gui
 
 		/// <summary>
 		/// The texture comes from the ContentManager and Clone shares it, so this finalizer
-		/// disposes a texture other users may still hold.
+		/// only drops the reference; the ContentManager disposes the texture.
 		/// </summary>
 		~AnimatedImage()
 		{
-			if (_texture != null)
-				_texture.Dispose();
+			_texture = null;
 		}
 		#endregion
 		
@@ -126,9 +125,8 @@ namespace Indiefreaks.Xna.Rendering.Gui
 		/// <param name="imageFrame">An integer representing the frame number.</param>
 		public void GoTo(int imageFrame)
 		{
-            // Frame 0 is rejected here but GoToAndStop accepts it. Both accept frameCount, one
-            // past the last zero-based frame.
-            if( imageFrame<1 || imageFrame>frameCount ) {
+            // Frames are zero-based, from 0 to frameCount - 1.
+            if( imageFrame<0 || imageFrame>=frameCount ) {
 				return;
 			} else {
 				currentFrame = imageFrame;
@@ -141,7 +139,7 @@ namespace Indiefreaks.Xna.Rendering.Gui
 		/// <param name="imageFrame">An integer representing the frame number.</param>
 		public void GoToAndStop(int imageFrame)
 		{
-            if( imageFrame<0 || imageFrame>frameCount ) {
+            if( imageFrame<0 || imageFrame>=frameCount ) {
 				return;
 			} else {
 				Stop();
@@ -262,10 +260,10 @@ namespace Indiefreaks.Xna.Rendering.Gui
 			
 			// Compute dims
             var gameTime = GameApplication.GameTime;
-			// Time always accumulates, but frames only advance while playing. At most one frame is
-			// consumed per call, so long gaps make playback slower than the frame rate.
+			// Time always accumulates, but frames only advance while playing. Every whole frame
+			// time is consumed per call, so long gaps skip frames to keep the frame rate.
 			elapsedTime += ((float)gameTime.ElapsedGameTime.TotalSeconds);
-			if(elapsedTime > timePerFrame) {
+			while(elapsedTime > timePerFrame) {
 				if(state == State.isPlaying) {
 					currentFrame++;
 					// A one-shot animation stops and hides itself after its last frame. A looping

@@ -76,6 +76,8 @@ namespace Indiefreaks.Xna.Rendering.Gui
 		{
 			if (control.CanFocus)
 				_focusableControls.Remove(control);
+			// The focus stays within the focusable controls left.
+			_focusedControlIndex = Math.Min(_focusedControlIndex, Math.Max(0, _focusableControls.Count - 1));
 
 			base.Remove(control);
 		}
@@ -86,6 +88,7 @@ namespace Indiefreaks.Xna.Rendering.Gui
 		public override void RemoveAll()
 		{
 			_focusableControls.Clear();
+			_focusedControlIndex = 0;
 			base.RemoveAll();
 		}
 
