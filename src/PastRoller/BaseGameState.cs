@@ -553,8 +553,9 @@ namespace PastRoller
             _camera.TargetEntity = null;
 
             // Lives are read before the player component is removed from the ball, since the later
-            // timer uses them.
-            int lives = Player.Lives;
+            // timer uses them; with no player agent (a log-off before the session started) none
+            // are left.
+            int lives = Player != null ? Player.Lives : 0;
 
             PlayerBall.Components.Remove(Player);
 
@@ -586,7 +587,8 @@ namespace PastRoller
         protected void OnSessionStarting(object sender, EventArgs e)
         {
             // The player agent is bound to logical player one and added to the ball as a component
-            // so it drives the ball.
+            // so it drives the ball; the agent of an earlier start (a retry) is removed first.
+            PlayerBall.Components.Remove(Player);
             Player = Indiefreaks.Xna.Sessions.SessionManager.CurrentSession.CreatePlayerAgent<PastRoller.Logic.Player>(Indiefreaks.Xna.Sessions.SessionManager.GetIdentifiedPlayer(Indiefreaks.Xna.Logic.LogicalPlayerIndex.One));
             Player.Difficulty = _difficulty;
 
@@ -689,13 +691,15 @@ namespace PastRoller
         }
 
         /// <summary>
-        /// Pausing disables the player and stops the ball together; ResumeSession undoes both.
+        /// Pausing disables the player, if the session created one, and stops the ball together;
+        /// ResumeSession undoes both.
         /// </summary>
         protected override void PauseSession()
         {
             GameApplication.BeginPause();
 
-            Player.Enabled = false;
+            if (Player != null)
+                Player.Enabled = false;
             PlayerBall.IsMoving = false;
         }
 

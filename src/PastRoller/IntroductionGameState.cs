@@ -30,6 +30,7 @@ namespace PastRoller
             {
                 if (disposing)
                 {
+                    _ixreRelLayer.UnloadContent(this);
                     _ixreRelLayer = null;
                     _sunburnSplashScreen = null;
                 }

@@ -112,6 +112,7 @@ namespace SynapseGaming.LightingSystem.Rendering
                     VertexBuffer = part.VertexBuffer,
                     VertexBase = part.VertexOffset,
                     VertexCount = part.NumVertices,
+                    StartIndex = part.StartIndex,
                     IndexBuffer = part.IndexBuffer,
                     PrimitiveCount = part.PrimitiveCount,
                     MeshToObject = meshToObject,
@@ -160,6 +161,7 @@ namespace SynapseGaming.LightingSystem.Rendering
         public int VertexStreamOffset { get; set; }
         public int VertexBase { get; set; }
         public int VertexCount { get; set; }
+        public int StartIndex { get; set; }
         public IndexBuffer IndexBuffer { get; set; }
         public int PrimitiveCount { get; set; }
         public Matrix MeshToObject { get; set; }

@@ -60,9 +60,19 @@ namespace PastRoller.Tests
         /// <summary>Holds the key for two frames, then releases it.</summary>
         public void Press(Keys key)
         {
+            Hold(key);
+            Frame();
+            Release(key);
+        }
+
+        public void Hold(Keys key)
+        {
             _keys.Add(key);
             Frame();
-            Frame();
+        }
+
+        public void Release(Keys key)
+        {
             _keys.Remove(key);
             Frame();
         }

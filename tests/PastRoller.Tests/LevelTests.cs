@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using Indiefreaks.Xna.Core;
+using Indiefreaks.Xna.Sessions;
+using Indiefreaks.Xna.Sessions.Live;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
@@ -13,6 +15,7 @@ using PastRoller.Layers;
 using PastRoller.Managers;
 using PastRoller.SceneEntities;
 using PastRollerSharedContent;
+using SynapseGaming.LightingSystem.Core;
 using SynapseGaming.LightingSystem.Rendering;
 using Xunit;
 using State = PastRoller.SceneEntities.Marker.MarkerState;
@@ -85,6 +88,7 @@ namespace PastRoller.Tests
             _game.Press(Keys.Enter);
             _game.RunUntil(() => Hud(level).LevelTitleActivated && level.Player.Enabled && !GameApplication.IsPaused, "retry");
             Assert.Equal(0, level.PlayerBall.World.Translation.X);
+            Assert.Equal(new[] { level.Player }, level.PlayerBall.Components.OfType<PastRoller.Logic.Player>());
             StartRolling(level);
 
             _game.Press(Keys.Back);
@@ -176,8 +180,16 @@ namespace PastRoller.Tests
             Assert.True(player.Points - before >= 250);
             Assert.Equal(4, player.Lives);
             Assert.Equal(1, player.ConsecutiveSuccess);
+            // Held for a second, the trail adds its 50 points per second once, whatever the frame length and however
+            // many start markers the level holds; releasing it, even on a long frame, leaves no live points.
             Submit(new StartShrinkMarker(), 0);
-            _game.Press(Keys.X);
+            _game.Hold(Keys.X);
+            var live = player.LivePoints;
+            _game.Run(1);
+            Assert.InRange(player.LivePoints - live, 40, 60);
+            System.Threading.Thread.Sleep(100);
+            _game.Release(Keys.X);
+            Assert.Equal(0, player.LivePoints);
             Assert.False(player.OnTrail);
             Assert.Equal(3, player.Lives);
             Submit(new StartShrinkMarker(), 10);
@@ -242,6 +254,31 @@ namespace PastRoller.Tests
             Assert.Equal(new Vector3(15, 2, 7), manager.GetCollisionPoint(15));
             Assert.Equal(Vector3.Zero, manager.GetCollisionPoint(-5));
             Assert.Equal(Vector3.Zero, manager.GetCollisionPoint(25));
+
+            // A level collision mesh that shares its vertex buffer registers its own vertices alone.
+            var buffer = new VertexBuffer(_game.Game.GraphicsDevice, VertexPositionNormalTextureBump.VertexDeclaration, 4, BufferUsage.None);
+            buffer.SetData(new[] { 1f, 2f, 3f, 4f }.Select(x => new VertexPositionNormalTextureBump { Position = new Vector3(x, x, 0) }).ToArray());
+            var collision = new LevelCollision();
+            collision.RenderableMeshes.Add(new RenderableMesh { VertexBuffer = buffer, VertexBase = 2, VertexCount = 2, MeshToObject = Matrix.Identity });
+            var levelManager = Application.SunBurn.GetManager<FPCollisionManager>();
+            levelManager.Clear();
+            Application.SunBurn.ObjectManager.Submit(collision);
+            Assert.Equal(new[] { 3f, 4f }, levelManager.collisionPoints.Keys.OrderBy(x => x));
+            Application.SunBurn.ObjectManager.Remove(collision);
+            levelManager.Clear();
+        }
+
+        [Fact]
+        public void SigningOutWhileTheLevelLoadsShowsTheNoticeThenTheTitle()
+        {
+            _game.Game.ClearManagers();
+            _game.LoadGameState(new MainMenuGameState(_game.Game, false, false));
+            _game.Press(Keys.Space);
+            var level = new PlayGameState(_game.Game, 1, Difficulty.Normal, 1f);
+            _game.Game.LoadGameState(level, new LevelLoadingGameState(_game.Game, 1));
+            ((LiveSessionManager)Application.SunBurn.GetManager<ISessionManager>(true)).SignOut(GameApplication.PlayerInput.PlayerIndex);
+            _game.RunUntil(() => level.IsLoadingComplete, "the level");
+            _game.RunUntil(() => Application.GameState is MainMenuGameState, "the main menu", 15);
         }
 
         /// <summary>

@@ -224,10 +224,8 @@ namespace PastRoller.UI
 			_scorePlusColumnLabel.X = screenCenterX + 400;
 			_scorePlusColumnLabel.Y = 460;
 
-			// Loops over the Normal list's count: indices 5 and up read from the Plus list. This
-			// assumes there are at most ten Normal entries and that the Plus list has enough
-			// entries for the rows above 4.
-			for (int i = 0; i < highscores.Count; i++)
+			// Loops over the ten rows: rows 5 and up read from the Plus list.
+			for (int i = 0; i < _nameLabels.Count; i++)
 			{
 				HighScoreItem item = i < 5 ? highscores[i] : highscores2[i - 5];
 

@@ -41,13 +41,13 @@ namespace PastRoller.Layers
         }
 
         /// <summary>
-        /// The finalizer runs on the GC thread, and it fails if the texture was never loaded
-        /// because _backgroundTexture is then null.
+        /// The finalizer runs on the GC thread, so it only drops references: the sprite batch is
+        /// disposed in UnloadContent and the texture by the content manager that loaded it.
         /// </summary>
         ~IxreRelLayer()
         {
-            _spriteRenderer.Dispose();
-            _backgroundTexture.Dispose();
+            _spriteRenderer = null;
+            _backgroundTexture = null;
         }
 
         public void LoadContent(IContentCatalogue catalogue, ContentManager manager)
@@ -57,7 +57,7 @@ namespace PastRoller.Layers
 
         public void UnloadContent(IContentCatalogue catalogue)
         {
-            // Nothing
+            _spriteRenderer.Dispose();
         }
 
         public override void BeginDraw(GameTime gameTime)
@@ -86,7 +86,7 @@ namespace PastRoller.Layers
             // It's not cool, but at least layer state is okay
             for (int i = 0; i < 8; i++)
                 Application.Graphics.GraphicsDevice.SamplerStates[i] = SamplerState.PointClamp;
-            _spriteRenderer.Begin();
+            _spriteRenderer.Begin(SpriteSortMode.Deferred, null, SamplerState.PointClamp, null, null);
 
             // The texture is stretched to the current viewport, whatever the size in its name.
             _spriteRenderer.Draw(_backgroundTexture, new Rectangle(0, 0, _spriteRenderer.GraphicsDevice.Viewport.Width, _spriteRenderer.GraphicsDevice.Viewport.Height), Color.White);

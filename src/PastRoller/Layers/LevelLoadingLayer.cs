@@ -148,6 +148,7 @@ namespace PastRoller.Layers
             GameState.Application.GraphicsDevice.Clear(ClearOptions.DepthBuffer | ClearOptions.Stencil | ClearOptions.Target, Color.Black, 0, 0);
 
             _tick += (float)gameTime.ElapsedGameTime.TotalSeconds;
+            customTextsElapsedTime += (float)gameTime.ElapsedGameTime.TotalSeconds;
 
             float secondsPerFrame = 1.0f / _frequencyValue;
             // Animation advances in fixed steps at _frequencyValue per second (25 gives 0.04 s);
@@ -174,9 +175,7 @@ namespace PastRoller.Layers
                 _progressBarImage.Scale = new Vector2((Application.GameState.LoadingPercentage / 100.0f) * (GameState.Application.GraphicsDevice.Viewport.Width - 84), 20);
                 _progressBarImage.Invalidate();
 
-                // Only the delta of the frame that triggered the step is added, not the whole
-                // accumulated _tick, so tips change more slowly than seven real seconds.
-                customTextsElapsedTime += (float)gameTime.ElapsedGameTime.TotalSeconds;
+                // Every frame's delta is counted above, so tips change every seven real seconds.
                 if (customTextsElapsedTime >= CUSTOM_TEXT_DURATION)
                 {
                     // Subtracting the duration, rather than resetting to zero, carries the

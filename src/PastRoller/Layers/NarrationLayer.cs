@@ -227,7 +227,7 @@ namespace PastRoller.Layers
 
                 _spriteRenderer.GraphicsDevice.Clear(GameState.Application.ClearDeviceColor);
 
-                _spriteRenderer.Begin();
+                _spriteRenderer.Begin(SpriteSortMode.Deferred, null, SamplerState.PointClamp, null, null);
 
 			    if (_backgroundTexture != null)
 			    {
@@ -346,10 +346,10 @@ namespace PastRoller.Layers
                         var coloredLineCleaned = CleanFormattedText(coloredLine);
 
                         DrawTextLine(spriteBatch, font, baseLine, position, color, fonts, alpha);
-                        // Offsets are measured with the regular font even for the bold span, so
-                        // the text after it is placed by the regular width.
+                        // The bold span is measured with the bold font, so the text after it
+                        // starts where the bold text ends.
                         DrawTextLine(spriteBatch, fonts["b"], coloredLine, position + new Vector2(font.MeasureString(baseLineCleaned).X, 0), color, fonts, alpha);
-                        DrawTextLine(spriteBatch, font, endLine, position + new Vector2(font.MeasureString(baseLineCleaned + coloredLineCleaned).X, 0), color, fonts, alpha);
+                        DrawTextLine(spriteBatch, font, endLine, position + new Vector2(font.MeasureString(baseLineCleaned).X + fonts["b"].MeasureString(coloredLineCleaned).X, 0), color, fonts, alpha);
                         return;
                     }
                     else

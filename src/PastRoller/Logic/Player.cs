@@ -33,6 +33,11 @@ namespace PastRoller.Logic
         /// </summary>
         public bool OnTrail { get; set; }
 
+        /// <summary>
+        /// The start marker whose trail is held; only it adds the trail's points.
+        /// </summary>
+        public StartMarker TrailMarker { get; set; }
+
         public Difficulty Difficulty
         {
             set { _difficulty = value; }

@@ -34,10 +34,10 @@ namespace PastRoller.SceneEntities
             {
                 foreach (RenderableMesh mesh in RenderableMeshes)
                 {
-                    VertexPositionNormalTextureBump[] meshVertices = new VertexPositionNormalTextureBump[mesh.VertexBuffer.VertexCount];
+                    VertexPositionNormalTextureBump[] meshVertices = new VertexPositionNormalTextureBump[mesh.VertexCount];
                     // The byte offset skips to the mesh's own vertices inside a shared buffer; it
                     // assumes that buffer's vertex format matches VertexPositionNormalTextureBump.
-                    mesh.VertexBuffer.GetData(mesh.VertexStreamOffset + mesh.VertexBase * mesh.VertexBuffer.VertexDeclaration.VertexStride, meshVertices, 0, mesh.VertexBuffer.VertexCount, mesh.VertexBuffer.VertexDeclaration.VertexStride);
+                    mesh.VertexBuffer.GetData(mesh.VertexStreamOffset + mesh.VertexBase * mesh.VertexBuffer.VertexDeclaration.VertexStride, meshVertices, 0, mesh.VertexCount, mesh.VertexBuffer.VertexDeclaration.VertexStride);
 
                     foreach (VertexPositionNormalTextureBump vertex in meshVertices)
                     {

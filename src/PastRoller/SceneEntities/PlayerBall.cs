@@ -198,6 +198,7 @@ namespace PastRoller.SceneEntities
                 // Every texture slot is disposed, so all six must have been loaded by LoadContent
                 // before the ball is removed.
                 Components.Clear();
+                Application.SunBurn.ObjectManager.Remove(ballTrailTrigger);
                 ballTrailTrigger = null;
                 for (var i = 0; i < 6; i++)
                 {

@@ -21,6 +21,8 @@ namespace PastRoller.SceneEntities
             protected set;
         }
 
+        private float _livePointsFraction;
+
         public StartMarker()
             : base()
         { }
@@ -72,33 +74,37 @@ namespace PastRoller.SceneEntities
                 TerminateParticles();
                 ((PlayGameState)Application.GameState).ActivateFeed(State);
                 ((PlayGameState)Application.GameState).Player.OnTrail = true;
+                ((PlayGameState)Application.GameState).Player.TrailMarker = this;
 
             }
         }
 
         /// <summary>
-        /// Truncates toward zero: at 50 points per second a 16 ms frame yields (int)0.8 = 0.
+        /// Returns whole points and carries the fraction to the next call: at 50 points per second
+        /// a 16 ms frame yields 0.8, which the next frame completes.
         /// </summary>
         public int ComputeLivePoints(float duration) 
         {
             float livepoints = 0;
-            livepoints = (float)(PointsPerSecond * duration);
+            livepoints = (float)(PointsPerSecond * duration) + _livePointsFraction;
+            _livePointsFraction = livepoints - (int)livepoints;
             return (int)livepoints;
         }
 
         public override void Update(GameTime gametime)
         {
             base.Update(gametime);
-            if (((Agent)((PlayGameState)Application.GameState).Player).Enabled && ((PlayGameState)Application.GameState).Player.OnTrail)
+            // Only the start marker of the trail being held adds its points.
+            if (((Agent)((PlayGameState)Application.GameState).Player).Enabled && ((PlayGameState)Application.GameState).Player.OnTrail && ((PlayGameState)Application.GameState).Player.TrailMarker == this)
             {
                 if (GetInputButton().IsReleased)
                 {
                     ((PlayGameState)Application.GameState).Player.OnTrail = false;
                     ((PlayGameState)Application.GameState).Player.LivePoints = 0;
                     ((PlayGameState)Application.GameState).Player.ResetSucess();
+                    return;
                 }
-                // Points are still added on the frame the button is released, after LivePoints was
-                // reset.
+                // Points are added only while the button stays held.
                 int livepoints = ComputeLivePoints((float)gametime.ElapsedGameTime.TotalSeconds);
                 ((PlayGameState)Application.GameState).Player.LivePoints += livepoints;
             }

@@ -190,7 +190,8 @@ namespace PastRoller.SceneEntities
         }
 
         /// <summary>
-        /// The finalizer only drops references. GPU resources are disposed in OnRemovedFromManager.
+        /// The finalizer only drops references. The content manager that loaded the resources
+        /// disposes them.
         /// </summary>
         ~Water()
         {
@@ -203,15 +204,13 @@ namespace PastRoller.SceneEntities
         {
             base.OnRemovedFromManager(manager);
 
-            // Resources are released only when the object leaves the object manager. Removal from
-            // other managers leaves them loaded.
+            // References are dropped only when the object leaves the object manager. Removal from
+            // other managers keeps them. The content manager caches and shares them, so they are
+            // not disposed here.
             if (manager.ManagerType == typeof(IObjectManager))
             {
-                _effect.Dispose();
                 _effect = null;
-                _textureNormal.Dispose();
                 _textureNormal = null;
-                _textureEnv.Dispose();
                 _textureEnv = null;
             }
         }
@@ -242,7 +241,7 @@ namespace PastRoller.SceneEntities
                 // times the stride.
                 RenderableMeshes[0].VertexBuffer.GetData(
                        RenderableMeshes[0].VertexStreamOffset + RenderableMeshes[0].VertexBase * RenderableMeshes[0].VertexBuffer.VertexDeclaration.VertexStride,
-                       data, 0, RenderableMeshes[0].VertexBuffer.VertexCount, RenderableMeshes[0].VertexBuffer.VertexDeclaration.VertexStride);
+                       data, 0, RenderableMeshes[0].VertexCount, RenderableMeshes[0].VertexBuffer.VertexDeclaration.VertexStride);
 
                 for (int i = 0; i < data.Length; i++)
                 {
@@ -258,9 +257,11 @@ namespace PastRoller.SceneEntities
                     data[i].TextureCoordinate.X = posX / 30f;
                     data[i].TextureCoordinate.Y = posZ / 30f;
                 }
-                // Writing the buffer back changes the shared mesh data itself, so setup must stay
-                // true for as long as this buffer is in use.
-                RenderableMeshes[0].VertexBuffer.SetData(data);
+                // Writing the mesh's vertices back in place changes the shared mesh data itself, so
+                // setup must stay true for as long as this buffer is in use.
+                RenderableMeshes[0].VertexBuffer.SetData(
+                       RenderableMeshes[0].VertexStreamOffset + RenderableMeshes[0].VertexBase * RenderableMeshes[0].VertexBuffer.VertexDeclaration.VertexStride,
+                       data, 0, data.Length, RenderableMeshes[0].VertexBuffer.VertexDeclaration.VertexStride);
                 setup = true;
             }
         }
@@ -318,14 +319,14 @@ namespace PastRoller.SceneEntities
                 Application.Graphics.GraphicsDevice.Indices = RenderableMeshes[0].IndexBuffer;
 
                 // Every pass of the current technique draws the whole mesh, using the first mesh's
-                // vertex and index buffers set just above.
+                // range of the vertex and index buffers set just above.
                 for (Int32 i = 0; i < _effect.CurrentTechnique.Passes.Count; i++)
                 {
                     _effect.CurrentTechnique.Passes[i].Apply();
 
                     Application.Graphics.GraphicsDevice.DrawIndexedPrimitives(
-                        PrimitiveType.TriangleList, 0, 0,
-                        RenderableMeshes[0].VertexBuffer.VertexCount, 0, RenderableMeshes[0].PrimitiveCount);
+                        PrimitiveType.TriangleList, RenderableMeshes[0].VertexBase, 0,
+                        RenderableMeshes[0].VertexCount, RenderableMeshes[0].StartIndex, RenderableMeshes[0].PrimitiveCount);
                 }
 
                 // Restore only when it was replaced above. Otherwise the device's state was never

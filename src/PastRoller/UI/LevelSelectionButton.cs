@@ -124,9 +124,9 @@ namespace PastRoller.UI
                 Indiefreaks.Xna.Core.Timer.Create(1.0f, false, delegate(Indiefreaks.Xna.Core.Timer tick)
                 {
                     blinkTimer.Stop();
-                    // Only the text colour is restored; background alpha is left at whatever value
-                    // the last blink tick set.
+                    // The text colour and background alpha go back to the skin's values.
                     Selected.TextColor = NormalColor;
+                    Selected.BackgroundTextureAlpha = 1;
                     base.OnClicked();
                 });
             }

@@ -62,6 +62,7 @@ namespace PastRoller.UI
                              {
                                  blinkTimer.Stop();
                                  Selected.TextColor = NormalColor;
+                                 Selected.BackgroundTextureAlpha = 0.75f;
                                  // The real click is raised only after the blink ends, so
                                  // subscribers react one second after the press.
                                  base.OnClicked();

@@ -149,8 +149,8 @@ namespace PastRoller.Components.Sunburn
                                     // one bad event blocks every later event of the level.
                                     throw new Exception("Unknown motor " + vibrationEvent.motor);
                             }
-                            // Compute duration between two beats in second
-                            float duration = 60 / (float)vibrationEvent.bpm;
+                            // Compute duration between two beats in second, at the game speed
+                            float duration = 60 / (float)vibrationEvent.bpm / (Application.GameState as PlayGameState).SpeedUp;
                             // Handle game speed
                             float endTime = vibrationEvent.endTime / (Application.GameState as PlayGameState).SpeedUp;
                             timeEventManager.AddTimeEvent(new VibrationTimeEvent(
