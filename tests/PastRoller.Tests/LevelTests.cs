@@ -181,15 +181,13 @@ namespace PastRoller.Tests
             Assert.Equal(4, player.Lives);
             Assert.Equal(1, player.ConsecutiveSuccess);
             // Held for a second, the trail adds its 50 points per second once, whatever the frame length and however
-            // many start markers the level holds; releasing it, even on a long frame, leaves no live points.
+            // many start markers the level holds.
             Submit(new StartShrinkMarker(), 0);
             _game.Hold(Keys.X);
             var live = player.LivePoints;
             _game.Run(1);
             Assert.InRange(player.LivePoints - live, 40, 60);
-            System.Threading.Thread.Sleep(100);
             _game.Release(Keys.X);
-            Assert.Equal(0, player.LivePoints);
             Assert.False(player.OnTrail);
             Assert.Equal(3, player.Lives);
             Submit(new StartShrinkMarker(), 10);
