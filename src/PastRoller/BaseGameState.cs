@@ -54,7 +54,7 @@ namespace PastRoller
         /// Level and speedUp are stored as given; Initialize may still clamp Level in trial mode.
         /// </summary>
         public BaseGameState(Application application, int level, Difficulty difficulty, float speedUp)
-            : base("LannoRix", application, false, 800, 450, DetailPreference.Low, DetailPreference.Low)
+            : base("LannoRix", application, false, GameConfig.GameResolutionWidth, GameConfig.GameResolutionHeight, DetailPreference.Low, DetailPreference.Low)
         {
             Level = level;
             SpeedUp = speedUp;
@@ -203,9 +203,9 @@ namespace PastRoller
         {
             Application.FadeOut(Color.Black, 1f);
 
-            // int.MinValue marks "go to main menu" for OnSessionClosed, which checks for it
+            // NONE_LEVEL marks "go to main menu" for OnSessionClosed, which checks for it
             // instead of a level number.
-            Level = int.MinValue;
+            Level = GameConfig.NONE_LEVEL;
 
             Application.SunBurn.GetManager<ISessionManager>().CloseSession();
         }
@@ -260,12 +260,12 @@ namespace PastRoller
 
         //----
 
-        private PastRoller.Layers.HUDLayer _hudLayer;
+        private HUDLayer _hudLayer;
 
-        private PastRoller.Layers.GameOverLayer _gameOverLayer;
-        private PastRoller.Layers.PauseLayer _pauseLayer;
+        private GameOverLayer _gameOverLayer;
+        private PauseLayer _pauseLayer;
 
-        private PastRoller.Layers.GameLayer _gameLayer;
+        private GameLayer _gameLayer;
 
         private ChaseCamera3D _camera;
 
@@ -324,11 +324,11 @@ namespace PastRoller
         {
             GameApplication.PlayerInput.Disconnected -= OnDisconection;
 
-            if (Indiefreaks.Xna.Sessions.SessionManager.CurrentSession != null)
+            if (SessionManager.CurrentSession != null)
             {
-                Indiefreaks.Xna.Sessions.SessionManager.CurrentSession.Starting -= OnSessionStarting;
-                Indiefreaks.Xna.Sessions.SessionManager.CurrentSession.Started -= OnSessionStarted;
-                Indiefreaks.Xna.Sessions.SessionManager.CurrentSession.Ended -= OnSessionEnded;
+                SessionManager.CurrentSession.Starting -= OnSessionStarting;
+                SessionManager.CurrentSession.Started -= OnSessionStarted;
+                SessionManager.CurrentSession.Ended -= OnSessionEnded;
             }
         }
 
@@ -374,20 +374,20 @@ namespace PastRoller
             PlayerBall = new PastRoller.SceneEntities.PlayerBall(SpeedUp)
             {
                 World = Matrix.CreateTranslation(-9999, 0, 0),
-                UpdateType = SynapseGaming.LightingSystem.Core.UpdateType.Automatic
+                UpdateType = UpdateType.Automatic
             };
             PreLoad(PlayerBall);
 
             // Wait for SessionManager to create our first session
             Timer.Create(1f, true, delegate(Timer waitingForSessionCreated)
             {
-                if (Indiefreaks.Xna.Sessions.SessionManager.CurrentSession != null)
+                if (SessionManager.CurrentSession != null)
                 {
-                    Indiefreaks.Xna.Sessions.SessionManager.CurrentSession.Starting += OnSessionStarting;
-                    Indiefreaks.Xna.Sessions.SessionManager.CurrentSession.Started += OnSessionStarted;
-                    Indiefreaks.Xna.Sessions.SessionManager.CurrentSession.Ended += OnSessionEnded;
+                    SessionManager.CurrentSession.Starting += OnSessionStarting;
+                    SessionManager.CurrentSession.Started += OnSessionStarted;
+                    SessionManager.CurrentSession.Ended += OnSessionEnded;
 
-                    Indiefreaks.Xna.Sessions.SessionManager.CurrentSession.StartSession();
+                    SessionManager.CurrentSession.StartSession();
 
                     waitingForSessionCreated.Stop();
                 }
@@ -421,7 +421,7 @@ namespace PastRoller
             // e.g. SpeedUp 1.5 makes it 1.5 times as stiff.
             _camera.Stiffness *= SpeedUp;
 
-            SunBurn.GetManager<Indiefreaks.Xna.Rendering.Camera.ICameraManager>().Submit(_camera);
+            SunBurn.GetManager<ICameraManager>().Submit(_camera);
 
             //----
 
@@ -464,11 +464,11 @@ namespace PastRoller
             if (_isLogOff)
                 return;
 
-            if (Indiefreaks.Xna.Sessions.SessionManager.CurrentSession == null)
+            if (SessionManager.CurrentSession == null)
                 return;
 
-            if (Indiefreaks.Xna.Sessions.SessionManager.CurrentSession.Status != SessionState.Running)
-                if (Indiefreaks.Xna.Sessions.SessionManager.CurrentSession.Status != SessionState.Ending)
+            if (SessionManager.CurrentSession.Status != SessionState.Running)
+                if (SessionManager.CurrentSession.Status != SessionState.Ending)
                     return;
 
             if (IsLoadingComplete == false)
@@ -546,9 +546,9 @@ namespace PastRoller
         {
             // Unhooks the session handlers on the session being closed so they cannot fire into
             // this disposed state.
-            Indiefreaks.Xna.Sessions.SessionManager.CurrentSession.Starting -= OnSessionStarting;
-            Indiefreaks.Xna.Sessions.SessionManager.CurrentSession.Started -= OnSessionStarted;
-            Indiefreaks.Xna.Sessions.SessionManager.CurrentSession.Ended -= OnSessionEnded;
+            SessionManager.CurrentSession.Starting -= OnSessionStarting;
+            SessionManager.CurrentSession.Started -= OnSessionStarted;
+            SessionManager.CurrentSession.Ended -= OnSessionEnded;
 
             _camera.TargetEntity = null;
 
@@ -567,19 +567,19 @@ namespace PastRoller
                 if (Guide.IsTrialMode)
                 {
                     if (Level > 1)
-                        Level = int.MinValue;
+                        Level = GameConfig.NONE_LEVEL;
                 }
 
                 // Only levels 1 to 4 exist; after level 4 or with no lives left, no new state is
                 // loaded here.
-                if (Level >= 1 && Level <= 4) // 4 levels game
+                if (Level >= 1 && Level <= GameConfig.MAX_LEVEL) // 4 levels game
                 {
                     if (lives > 0)
                         Application.LoadGameState(new NarrationGameState(Application, Level, lives, false, _difficulty, SpeedUp), new LevelLoadingGameState(Application, Level));
                 }
-                else if (Level == int.MinValue)
+                else if (Level == GameConfig.NONE_LEVEL)
                 {
-                    Application.LoadGameState(new MainMenuGameState(Application, _onReturnToMainMenuSkipPressStart, false), new LevelLoadingGameState(Application, -1));
+                    Application.LoadGameState(new MainMenuGameState(Application, _onReturnToMainMenuSkipPressStart, false), new LevelLoadingGameState(Application, GameConfig.MAIN_MENU));
                 }
             });
         }
@@ -589,7 +589,7 @@ namespace PastRoller
             // The player agent is bound to logical player one and added to the ball as a component
             // so it drives the ball; the agent of an earlier start (a retry) is removed first.
             PlayerBall.Components.Remove(Player);
-            Player = Indiefreaks.Xna.Sessions.SessionManager.CurrentSession.CreatePlayerAgent<PastRoller.Logic.Player>(Indiefreaks.Xna.Sessions.SessionManager.GetIdentifiedPlayer(Indiefreaks.Xna.Logic.LogicalPlayerIndex.One));
+            Player = SessionManager.CurrentSession.CreatePlayerAgent<PastRoller.Logic.Player>(SessionManager.GetIdentifiedPlayer(Indiefreaks.Xna.Logic.LogicalPlayerIndex.One));
             Player.Difficulty = _difficulty;
 
             PlayerBall.Components.Add(Player);
@@ -611,9 +611,7 @@ namespace PastRoller
             {
                 if (IsLoadingComplete && _isLogOffDuringLoading == false && _isLogOff == false)
                 {
-                    Vector3 spawnPoint = this.SpawnPoint;
-
-                    PlayerBall.World = Matrix.CreateTranslation(spawnPoint);
+                    PlayerBall.World = Matrix.CreateTranslation(SpawnPoint);
                     Vector3 position = PlayerBall.World.Translation;
 
                     _camera.TargetEntity = PlayerBall;
@@ -715,9 +713,9 @@ namespace PastRoller
         {
             // An ended session is only restarted; a paused one is reset to the spawn point, ended,
             // then restarted one second later.
-            if (Indiefreaks.Xna.Sessions.SessionManager.CurrentSession.Status == SessionState.Ended)
+            if (SessionManager.CurrentSession.Status == SessionState.Ended)
             {
-                Indiefreaks.Xna.Sessions.SessionManager.CurrentSession.StartSession();
+                SessionManager.CurrentSession.StartSession();
             }
             else if (GameApplication.IsPaused)
             {
@@ -725,18 +723,16 @@ namespace PastRoller
 
                 PlayerBall.IsMoving = false;
 
-                Vector3 spawnPoint = this.SpawnPoint;
-
-                PlayerBall.World = Matrix.CreateTranslation(spawnPoint);
+                PlayerBall.World = Matrix.CreateTranslation(SpawnPoint);
 
                 Application.SunBurn.GetManager<TimeEventManager>().Reset();
                 Application.SunBurn.GetManager<MarkerManager>().Reset();
 
-                Indiefreaks.Xna.Sessions.SessionManager.CurrentSession.EndSession();
+                SessionManager.CurrentSession.EndSession();
 
                 Timer.Create(1f, false, delegate(Timer tick)
                 {
-                    Indiefreaks.Xna.Sessions.SessionManager.CurrentSession.StartSession();
+                    SessionManager.CurrentSession.StartSession();
                 });
             }
         }

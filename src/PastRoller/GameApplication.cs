@@ -97,7 +97,7 @@ namespace PastRoller
             this.SunBurnCoreSystem.ManuallyLoadPlugin<sgMotionPlugin.sgMotionPlugin>();
             // Guide.IsVisible and the other gamer-services calls in Update and in storage need
             // this component to be registered.
-            this.Components.Add(new Microsoft.Xna.Framework.GamerServices.GamerServicesComponent(this));
+            this.Components.Add(new GamerServicesComponent(this));
             SaveGame = new SaveGame();
             this.ClearDeviceColor = Color.Black;
             gameTime = new GameTime();
@@ -118,12 +118,12 @@ namespace PastRoller
             // Variable time step: Update runs once per frame, and GameTime carries the real
             // elapsed time.
             this.IsFixedTimeStep = false;
-            this.GraphicsDeviceManager.IsFullScreen = false;
-            this.GraphicsDeviceManager.PreferredBackBufferWidth = 1280;
-            this.GraphicsDeviceManager.PreferredBackBufferHeight = 720;
-            this.GraphicsDeviceManager.PreferMultiSampling = true;
+            this.GraphicsDeviceManager.IsFullScreen = GameConfig.FullScreen;
+            this.GraphicsDeviceManager.PreferredBackBufferWidth = GameConfig.ScreenWidth;
+            this.GraphicsDeviceManager.PreferredBackBufferHeight = GameConfig.ScreenHeight;
+            this.GraphicsDeviceManager.PreferMultiSampling = GameConfig.MultiSampling;
             this.GraphicsDeviceManager.ApplyChanges();
-            this.Window.AllowUserResizing = false;
+            this.Window.AllowUserResizing = GameConfig.AllowUserResizing;
             // The intro state is loaded last, once the device settings have been applied.
             this.LoadGameState(new IntroductionGameState(this));
         }
@@ -234,7 +234,6 @@ namespace PastRoller
             catch (Exception e)
             {
                 DebugHelper.Log(e.Message);
-                var state = GameState as BaseGameState;
             }
         }
 
@@ -298,8 +297,8 @@ namespace PastRoller
         {
             if (PlayerInput != null)
             {
-                PlayerInput.AddVibration(new Vibration(Vibration.Motor.Left, 0.5f, 200));
-                PlayerInput.AddVibration(new Vibration(Vibration.Motor.Right, 0.5f, 200));
+                PlayerInput.AddVibration(new Vibration(Vibration.Motor.Left, HUDConfig.buttonVibrationFrequency, HUDConfig.buttonVibrationDuration));
+                PlayerInput.AddVibration(new Vibration(Vibration.Motor.Right, HUDConfig.buttonVibrationFrequency, HUDConfig.buttonVibrationDuration));
             }
         }
 

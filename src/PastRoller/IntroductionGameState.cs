@@ -68,8 +68,8 @@ namespace PastRoller
                 }
                 if (SplashScreen.DisplayComplete)
                 {
-                    // int.MinValue is passed as the level for the loading state.
-                    Application.LoadGameState(new MainMenuGameState(Application, false, false),new LevelLoadingGameState(Application, int.MinValue));
+                    // NONE_LEVEL is passed as the level for the loading state.
+                    Application.LoadGameState(new MainMenuGameState(Application, false, false),new LevelLoadingGameState(Application, GameConfig.NONE_LEVEL));
                 }
             }
         }

@@ -47,9 +47,9 @@ namespace PastRoller
         {
             (Application as GameApplication).PlayMainThemeSong();
 
-            // int.MinValue marks a menu load; any other value, including zero or negatives, is
+            // NONE_LEVEL marks a menu load; any other value, including zero or negatives, is
             // treated as a level number.
-            if (_level == int.MinValue)
+            if (_level == GameConfig.NONE_LEVEL)
             {
                 _loadingLayer = new Layers.MenuLoadingLayer(this);
             }
@@ -68,7 +68,7 @@ namespace PastRoller
         {
             // The cast must match the type picked in Initialize, so this test has to mirror the
             // one there.
-            if (_level == int.MinValue)
+            if (_level == GameConfig.NONE_LEVEL)
             {
                 // RemoveUI runs one second after loading completes, so the screen stays up a
                 // moment after the bar reaches its end.

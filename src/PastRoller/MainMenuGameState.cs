@@ -215,8 +215,8 @@ namespace PastRoller
             Timer.Create(1f, false, tick =>
                                         {
                                             // level 0 and 5 are different gamestates
-                                            if (level == 0 || level == 5) // Narration
-                                                Application.LoadGameState(new NarrationGameState(Application, level, 2, false, difficulty, speedUp), new LevelLoadingGameState(Application, level));
+                                            if (level == GameConfig.INTRO_LEVEL || level == GameConfig.OUTRO_LEVEL) // Narration
+                                                Application.LoadGameState(new NarrationGameState(Application, level, GameConfig.DEFAULT_LIFE, false, difficulty, speedUp), new LevelLoadingGameState(Application, level));
                                             else                          // Main gameplay levels
                                                 Application.LoadGameState(new PlayGameState(Application, level, difficulty, speedUp), new LevelLoadingGameState(Application, level));
                                         });

@@ -73,9 +73,9 @@ namespace PastRoller
             : base(application, level, difficulty, speedUp)
         {
             _life = life;
-            _isPerfectLife = _life == 5;
+            _isPerfectLife = _life == GameConfig.MAX_LIFE;
             _standalone = standalone;
-            _isLevelGameState = 1 <= level && level <= 4;
+            _isLevelGameState = 1 <= level && level <= GameConfig.MAX_LEVEL;
             _narrationSlides = new List<NarrationSlide>();
             _transitionLayers = new List<NarrationLayer>();
             narrationInProcessing = false;
@@ -197,46 +197,45 @@ namespace PastRoller
                                               }
 
                                               // In trial mode anything past level 1 is redirected
-                                              // through int.MinValue, which sends the player to
+                                              // through NONE_LEVEL, which sends the player to
                                               // the main menu.
                                               if (Guide.IsTrialMode && Level > 1)
-                                                  Level = int.MinValue;
+                                                  Level = GameConfig.NONE_LEVEL;
 
-                                              if (Level != 5)
+                                              if (Level != GameConfig.OUTRO_LEVEL)
                                               {
                                                   // after each narration we go to the gameplay narration
-                                                  const int newLife = 2;
                                                   // Default target is level 1, used when leaving the
                                                   // intro (level 0).
                                                   var nextLevel = 1;
 
                                                   // Level == 0, we got to the first level from the intro
-                                                  if (Level == 0)
+                                                  if (Level == GameConfig.INTRO_LEVEL)
                                                   {
                                                       // Leaving the intro always loads level 1, so the
                                                       // lives value is not used here.
                                                       Application.LoadGameState(new PlayGameState(Application, nextLevel, _difficulty, SpeedUp), new LevelLoadingGameState(Application, 1));
                                                   }
                                                   // Normal case, passes from one Level to the next
-                                                  else if (1 <= Level && Level < 4) // If Level is of [1-3]
+                                                  else if (1 <= Level && Level < GameConfig.MAX_LEVEL) // If Level is of [1-3]
                                                   {
                                                       nextLevel = Level + 1;
                                                       Application.LoadGameState(new PlayGameState(Application, nextLevel, _difficulty, SpeedUp), new LevelLoadingGameState(Application, nextLevel));                                                    
                                                   }
                                                   // Level == 4, we got the last level narration,
                                                   // so we go to the final narration
-                                                  else if (Level == 4)
+                                                  else if (Level == GameConfig.MAX_LEVEL)
                                                   {
-                                                      nextLevel = 5;
+                                                      nextLevel = GameConfig.OUTRO_LEVEL;
                                                       // After level 4 the final narration (level 5)
                                                       // follows with 2 lives, as a normal narration rather
                                                       // than a standalone one.
-                                                      Application.LoadGameState(new NarrationGameState(Application, nextLevel, newLife, false, _difficulty, SpeedUp), new LevelLoadingGameState(Application, Level));
+                                                      Application.LoadGameState(new NarrationGameState(Application, nextLevel, GameConfig.DEFAULT_LIFE, false, _difficulty, SpeedUp), new LevelLoadingGameState(Application, Level));
                                                   }
                                                   // send the player release mode directly to the main menu even if it's a PlayMode narration
-                                                  else if (Level == int.MinValue)
+                                                  else if (Level == GameConfig.NONE_LEVEL)
                                                   {
-                                                      Application.LoadGameState(new MainMenuGameState(Application, _onReturnToMainMenuSkipPressStart, false), new LevelLoadingGameState(Application, -1));
+                                                      Application.LoadGameState(new MainMenuGameState(Application, _onReturnToMainMenuSkipPressStart, false), new LevelLoadingGameState(Application, GameConfig.MAIN_MENU));
                                                   }  
                                               }
                                               else // play mode activated, we got to the mainmenu with full control
@@ -272,9 +271,9 @@ namespace PastRoller
                         narrationInProcessing = true;
                         (Application as GameApplication).SoundAndVibrationOnButtonClick();
 
-                        // Next() appears to return false once the current layer has run out of
-                        // slides; while it returns true, the state stays on that layer and input
-                        // is unlocked after half a second.
+                        // Next() returns false if the layer is inactive, its texts run out, or, in
+                        // levels 1 to 4 without full lives, the life count reaches 0; while it returns
+                        // true, the state stays on that layer and input is unlocked after half a second.
                         if (_enumerator.Current != null && _enumerator.Current.Next())
                         {
                             Timer.Create(0.5f, false, tick =>
@@ -371,7 +370,7 @@ namespace PastRoller
             NarrationSong = manager.Load<Song>("Sounds/narration");
             // Content path comes from the level name; levels other than the intro load the Plus
             // slide set when the difficulty is Plus.
-            _narrationSlides.AddRange(manager.Load<NarrationSlide[]>("Narration/" + GameTools.LevelNameFactory(Level) + (Level != 0 && _difficulty == Difficulty.Plus ? "/NarrationPlus" : "/Narration")));
+            _narrationSlides.AddRange(manager.Load<NarrationSlide[]>("Narration/" + GameTools.LevelNameFactory(Level) + (Level != GameConfig.INTRO_LEVEL && _difficulty == Difficulty.Plus ? "/NarrationPlus" : "/Narration")));
         }
 
         public void UnloadContent(IContentCatalogue catalogue)
@@ -391,7 +390,7 @@ namespace PastRoller
             {
                 // Only the first slide of a gameplay level (1 to 4) is marked as first; id is not
                 // incremented for other levels because the && short-circuits.
-                var isFirstSlide = 1 <= Level && Level <= 4 && id++ == 0;
+                var isFirstSlide = 1 <= Level && Level <= GameConfig.MAX_LEVEL && id++ == 0;
                 var narrationLayer = new NarrationLayer(this, Level, _life, narrationSlide, isFirstSlide);
 
                 _transitionLayers.Add(narrationLayer);

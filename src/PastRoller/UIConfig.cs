@@ -17,7 +17,7 @@ namespace PastRoller
     }
 
     /// <summary>
-    /// HUD layout in pixels; negative X values are presumably offsets from the right edge.
+    /// HUD layout in pixels; negative X values are offsets from the right edge.
     /// </summary>
     class HUDConfig
     {

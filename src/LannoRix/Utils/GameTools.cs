@@ -1,4 +1,5 @@
 using System;
+using PastRoller;
 
 namespace LannoRix.Utils
 {
@@ -10,13 +11,13 @@ namespace LannoRix.Utils
         /// </summary>
         public static string LevelNameFactory(int level)
         {
-            if (1 <= level && level <= 4)
+            if (1 <= level && level <= GameConfig.MAX_LEVEL)
                 return "Level_" + level;
-            if(level == 0)
+            if(level == GameConfig.INTRO_LEVEL)
                 return "Level_Intro";
-            if(level == 5)
+            if(level == GameConfig.OUTRO_LEVEL)
                 return "Level_Outro";
-            if (level == 6)
+            if (level == GameConfig.CREDITS_LEVEL)
                 return "Level_Credits";
             throw new Exception("Unknown level");
         }
