@@ -78,28 +78,28 @@ namespace PastRoller.Layers
                 Y = displayHeight - 20 - 40
             };
 
-            textA = new Label("Fonts/04b03b", "Press")
+            textA = new Label(GameConfig.DefaultFont, "Press")
             {
                 IsVisible = false,
                 X = displayWidth - 140,
                 Y = displayHeight - 20 - 40 + 3
             };
 
-            textY = new Label("Fonts/04b03b", "Press")
+            textY = new Label(GameConfig.DefaultFont, "Press")
             {
                 IsVisible = false,
                 X = displayWidth - 320,
                 Y = displayHeight - 20 - 40 + 3
             };
 
-            textX = new Label("Fonts/04b03b", "Press")
+            textX = new Label(GameConfig.DefaultFont, "Press")
             {
                 IsVisible = false,
                 X = displayWidth - 320,
                 Y = displayHeight - 20 - 40 + 3
             };
 
-            textB = new Label("Fonts/04b03b", "Press")
+            textB = new Label(GameConfig.DefaultFont, "Press")
             {
                 IsVisible = false,
                 X = displayWidth - 320,

@@ -159,16 +159,15 @@ namespace PastRoller.Layers
                 // time.
                 _tick = 0.0f;
 
-                float PI2 = MathHelper.Pi * 2.0f;
                 // Icon 1 turns six times faster than icon 2: 0.24 rad against 0.04 rad per step,
                 // both counter-clockwise.
                 _loading1Image.Rotation -= (secondsPerFrame * 6);
                 // Wrapping by 2π keeps the angle from growing without bound; the C# remainder
                 // keeps it between -2π and 0.
-                _loading1Image.Rotation = (_loading1Image.Rotation % PI2);
+                _loading1Image.Rotation = (_loading1Image.Rotation % MathHelper.TwoPi);
 
                 _loading2Image.Rotation -= secondsPerFrame;
-                _loading2Image.Rotation = (_loading2Image.Rotation % PI2);
+                _loading2Image.Rotation = (_loading2Image.Rotation % MathHelper.TwoPi);
 
                 // The bar fills the viewport width minus 84, which leaves 42 px on each side to
                 // match X = 42. At 50 % on a 1280-wide viewport it is 598 px.

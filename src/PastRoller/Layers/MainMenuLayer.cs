@@ -21,8 +21,8 @@ namespace PastRoller.Layers
         #region Constants
 
         /// <summary>
-        /// Hidden screens sit 500 px to the left. This matches the -500 used by the transition in
-        /// MenuTransition.
+        /// Hidden screens sit 500 px to the left. The transition in MenuTransition also uses this
+        /// value.
         /// </summary>
         private const int MenuHiddenXCoordinate = -500;
         private const int MenuShownXCoordinate = 0;
@@ -71,7 +71,7 @@ namespace PastRoller.Layers
             // completes, in OnGameStateLoadingComplete.
             base.GameState.PreLoad(_rootMainMenu);
 
-            _storyMenu = new LevelSelectionMenu(Difficulty.Normal, 4)
+            _storyMenu = new LevelSelectionMenu(Difficulty.Normal, GameConfig.MAX_LEVEL)
             {
                 IsVisible = false,
                 X = MenuHiddenXCoordinate
@@ -81,7 +81,7 @@ namespace PastRoller.Layers
             _storyMenu.BackClicked += OnStoryLevelSelectionMenuBack;
             base.GameState.PreLoad(_storyMenu);
 
-            _storyPlusMenu = new LevelSelectionMenu(Difficulty.Plus, 4)
+            _storyPlusMenu = new LevelSelectionMenu(Difficulty.Plus, GameConfig.MAX_LEVEL)
             {
                 IsVisible = false,
                 X = MenuHiddenXCoordinate
@@ -326,7 +326,7 @@ namespace PastRoller.Layers
             // Do not trigger the action if a transition is already occurring
             if (_hideMenuTransitionInterpolator == null && _showMenuTransitionInterpolator == null)
             {
-                _hideMenuTransitionInterpolator = Interpolator.Create(0, -500, 0.15f
+                _hideMenuTransitionInterpolator = Interpolator.Create(MenuShownXCoordinate, MenuHiddenXCoordinate, 0.15f
                   , step =>
                   {
                       hideMenu.X = (int)step.Value;
@@ -343,7 +343,7 @@ namespace PastRoller.Layers
                 // in. The outgoing screen is hidden only when its slide completes.
                 showMenu.IsVisible = true;
 
-                _showMenuTransitionInterpolator = Interpolator.Create(-500, 0, 0.15f
+                _showMenuTransitionInterpolator = Interpolator.Create(MenuHiddenXCoordinate, MenuShownXCoordinate, 0.15f
                   , step =>
                   {
                       showMenu.X = (int)step.Value;

@@ -35,7 +35,7 @@ namespace PastRoller.Layers
         public MenuBackgroundLayer(GameState gameState)
             : base(gameState)
         {
-            // Add the loading background
+            // Add the menu background
             _backgroundScreen = new Screen(true, false);
             // Preloading lets the image texture load with the rest of the state, so it is ready
             // when the screen is added.

@@ -9,7 +9,6 @@ using Microsoft.Xna.Framework.Graphics;
 using PastRoller.Game;
 using PastRollerSharedContent;
 using Application = Indiefreaks.Xna.Core.Application;
-using Object = System.Object;
 
 namespace PastRoller.Layers
 {
@@ -57,7 +56,7 @@ namespace PastRoller.Layers
 		    _life = life;
 		    // A life of exactly 5 is treated as perfect; in levels 1 to 4 any lower life limits
 		    // how many texts Next can advance through.
-		    _isPerfectLife = _life == 5;
+		    _isPerfectLife = _life == GameConfig.MAX_LIFE;
 
 		    this.slide = slide;
 
@@ -118,17 +117,17 @@ namespace PastRoller.Layers
 
 		public bool Next()
 		{
-			var b = false;
+			var hasNext = false;
 			if (_isActivated)
 			{
-			    b = _textsEnumerator.MoveNext();
+			    hasNext = _textsEnumerator.MoveNext();
                 // In levels 1 to 4 without perfect life, each step spends one life, and the step
                 // that brings it to zero ends the narration even when texts remain; e.g. life 2
                 // allows one advance.
-                if (1 <= level && level <= 4 && !_isPerfectLife)
-                        if(--_life == 0) b = false;
+                if (1 <= level && level <= GameConfig.MAX_LEVEL && !_isPerfectLife)
+                        if(--_life == 0) hasNext = false;
 
-                if (b)
+                if (hasNext)
                 {
                     var fadeTime = 0.5f;
 
@@ -143,7 +142,7 @@ namespace PastRoller.Layers
                     });
                 }
 			}
-			return b;
+			return hasNext;
 		}
 
 		public void LoadContent(IContentCatalogue catalogue, ContentManager manager)
@@ -152,10 +151,10 @@ namespace PastRoller.Layers
 			    _backgroundTexture = manager.Load<Texture2D>(slide.image.src);
 
 			if (_showNarrationIndex)
-			    _defaultFont = manager.Load<SpriteFont>("Fonts/04b03b");
+			    _defaultFont = manager.Load<SpriteFont>(GameConfig.DefaultFont);
 
-            fonts.Add("default", manager.Load<SpriteFont>("Fonts/Font"));
-            fonts.Add("b", manager.Load<SpriteFont>("Fonts/FontBold"));
+            fonts.Add("default", manager.Load<SpriteFont>(GameConfig.NarrationFont));
+            fonts.Add("b", manager.Load<SpriteFont>(GameConfig.NarrationFontBold));
         }
 
 		public void UnloadContent(IContentCatalogue catalogue)
@@ -178,8 +177,8 @@ namespace PastRoller.Layers
                     var diff = slide.image.endPosition - slide.image.startPosition;
                     // The factor runs from 1 down to 0, so the image moves from endPosition back
                     // toward startPosition; e.g. halfway through gives start + diff * 0.5.
-                    var ml = MathHelper.Lerp(1, 0, Math.Min(1, this.elapsedTime / this.slide.image.movementTime));
-                    var diffMultiple = diff * ml;
+                    var remainingFraction = MathHelper.Lerp(1, 0, Math.Min(1, this.elapsedTime / this.slide.image.movementTime));
+                    var diffMultiple = diff * remainingFraction;
                     this.imagePos = slide.image.startPosition + diffMultiple; 
                 }
 
@@ -251,7 +250,7 @@ namespace PastRoller.Layers
                 if (this._showNarrationIndex && this._currentNarrationIndex > 0)
                 {
                     var w = Application.Graphics.GraphicsDevice.Viewport.Width;
-                    this._spriteRenderer.DrawString(this._defaultFont, this._currentNarrationIndex + " / 5", new Vector2(w - 130, 30), Color.White);
+                    this._spriteRenderer.DrawString(this._defaultFont, this._currentNarrationIndex + " / 5", new Vector2(w + NarrationConfig.narrationCounterX, NarrationConfig.narrationCounterY), Color.White);
                 }
 
 			    _spriteRenderer.End();
@@ -268,10 +267,10 @@ namespace PastRoller.Layers
                 int currentParagraph = 0;
                 foreach (var paragraph in paragraphs)
                 {
-                    var @out = CleanFormattedText(paragraph);
+                    var cleanedText = CleanFormattedText(paragraph);
                     // Width is measured on the text with its tags removed, since the tags are not
                     // drawn.
-                    var dx = (spriteBatch.GraphicsDevice.Viewport.Width - fonts["default"].MeasureString(@out).X) / 2.0f;
+                    var dx = (spriteBatch.GraphicsDevice.Viewport.Width - fonts["default"].MeasureString(cleanedText).X) / 2.0f;
                     var posForLine = position + new Vector2(dx, currentParagraph * 20);
                     DrawTextLine(spriteBatch, fonts["default"], paragraph, posForLine, color, fonts, alpha);
 
@@ -280,8 +279,8 @@ namespace PastRoller.Layers
             }
             else
             {
-                var @out = CleanFormattedText(text);
-                var dx = (spriteBatch.GraphicsDevice.Viewport.Width - fonts["default"].MeasureString(@out).X) / 2.0f;
+                var cleanedText = CleanFormattedText(text);
+                var dx = (spriteBatch.GraphicsDevice.Viewport.Width - fonts["default"].MeasureString(cleanedText).X) / 2.0f;
                 var posForLine = position + new Vector2(dx, 0);
                 DrawTextLine(spriteBatch, fonts["default"], text, posForLine, color, fonts, alpha);
             }
@@ -339,17 +338,17 @@ namespace PastRoller.Layers
                     if (indexBoldEnd != -1)
                     {
                         var baseLine = text.Substring(0, indexForBold);
-                        var coloredLine = text.Substring(indexForBold + 3, indexBoldEnd - indexForBold - 3);
+                        var boldLine = text.Substring(indexForBold + 3, indexBoldEnd - indexForBold - 3);
                         var endLine = text.Substring(indexBoldEnd + "[/b]".Length);
 
                         var baseLineCleaned = CleanFormattedText(baseLine);
-                        var coloredLineCleaned = CleanFormattedText(coloredLine);
+                        var boldLineCleaned = CleanFormattedText(boldLine);
 
                         DrawTextLine(spriteBatch, font, baseLine, position, color, fonts, alpha);
                         // The bold span is measured with the bold font, so the text after it
                         // starts where the bold text ends.
-                        DrawTextLine(spriteBatch, fonts["b"], coloredLine, position + new Vector2(font.MeasureString(baseLineCleaned).X, 0), color, fonts, alpha);
-                        DrawTextLine(spriteBatch, font, endLine, position + new Vector2(font.MeasureString(baseLineCleaned).X + fonts["b"].MeasureString(coloredLineCleaned).X, 0), color, fonts, alpha);
+                        DrawTextLine(spriteBatch, fonts["b"], boldLine, position + new Vector2(font.MeasureString(baseLineCleaned).X, 0), color, fonts, alpha);
+                        DrawTextLine(spriteBatch, font, endLine, position + new Vector2(font.MeasureString(baseLineCleaned).X + fonts["b"].MeasureString(boldLineCleaned).X, 0), color, fonts, alpha);
                         return;
                     }
                     else

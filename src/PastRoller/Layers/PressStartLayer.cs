@@ -18,7 +18,7 @@ namespace PastRoller.Layers
             : base(gameState)
         {
             _pressStartScreen = new Screen(true, false);
-            _pressStartLabel = new Label("Fonts/04b03b", "PRESS START");
+            _pressStartLabel = new Label(GameConfig.DefaultFont, "PRESS START");
             GameState.PreLoad(_pressStartLabel);
             _pressStartScreen.Add(_pressStartLabel);
 
