@@ -35,11 +35,11 @@ namespace PastRoller.UI
 			var viewportWidth = Application.Graphics.GraphicsDevice.Viewport.Width;
 			// The height is taken from the preferred back buffer while the width comes from the
 			// viewport, so the prompt lines up only when the two match.
-			var viewportHeight = Application.Graphics.PreferredBackBufferHeight;
+			var backBufferHeight = Application.Graphics.PreferredBackBufferHeight;
 
-			buttonB = new Image("Textures/Buttons/xboxControllerButtonB") {X = viewportWidth - 360, Y = viewportHeight - 60};
+			buttonB = new Image("Textures/Buttons/xboxControllerButtonB") {X = viewportWidth - 360, Y = backBufferHeight - 60};
 			// Placed 40 pixels right of the button icon and 3 pixels lower to line up with it.
-			textB = new Label("Fonts/04b03b", "Press") { X = viewportWidth - 320, Y = viewportHeight - 60 + 3, Text = "BACK"};
+			textB = new Label(GameConfig.DefaultFont, "Press") { X = viewportWidth - 320, Y = backBufferHeight - 60 + 3, Text = "BACK"};
 
 		    Add(buttonB);
 		    Add(textB);

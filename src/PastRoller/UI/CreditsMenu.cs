@@ -57,7 +57,7 @@ namespace PastRoller.UI
 		#endregion
 
 		/// <summary>
-		/// Created when the back button is pressed
+		/// Raised when the last credit label has scrolled off the top of the screen
 		/// </summary>
 		public event System.EventHandler EndCredits;
 
@@ -70,7 +70,7 @@ namespace PastRoller.UI
 			_positions = new List<int>();
 			int labelIndex = 0;
 			int screenWidth = Application.Graphics.GraphicsDevice.Viewport.Width;
-			int screenHeight = (int)Application.Graphics.PreferredBackBufferHeight;
+			int screenHeight = Application.Graphics.PreferredBackBufferHeight;
 
 			// Each credit line is split on ';' into one label per piece, 25 pixels apart, starting
 			// just below the screen. An extra step after each line leaves a blank row, so
@@ -84,7 +84,7 @@ namespace PastRoller.UI
 					// third at 770.
 					var positon = screenHeight + labelIndex * 25;
 					_positions.Add( positon );
-					var credit = new Label( "Fonts/04b03b", text[ j ] ) { IsVisible = false, Y = positon };
+					var credit = new Label( GameConfig.DefaultFont, text[ j ] ) { IsVisible = false, Y = positon };
 					_labels.Add( credit );
 					labelIndex++;
 				}
@@ -135,7 +135,7 @@ namespace PastRoller.UI
 			// those elements doesn't need to be the first one as the back button
 			// should be priviledged
 			buttonB = new Image( "Textures/Buttons/xboxControllerButtonB" ) { X = screenWidth - 360, Y = screenHeight - 60 };
-			textB = new Label( "Fonts/04b03b", "Press" ) { X = screenWidth - 320, Y = screenHeight - 60 + 3, Text = "BACK" };
+			textB = new Label( GameConfig.DefaultFont, "Press" ) { X = screenWidth - 320, Y = screenHeight - 60 + 3, Text = "BACK" };
 			Add( buttonB );
 			Add( textB );
 		}
@@ -231,15 +231,15 @@ namespace PastRoller.UI
 			_backgroundImage.Scale = new Vector2( Application.Graphics.PreferredBackBufferWidth, Application.Graphics.PreferredBackBufferHeight );
 
 			// center elements
-			int screenWidth = Application.Graphics.PreferredBackBufferWidth / 2;
+			int screenCenterX = Application.Graphics.PreferredBackBufferWidth / 2;
 			foreach ( var label in _labels )
-				label.X = screenWidth - (int)label.Font.MeasureString( label.Text ).X / 2;
+				label.X = screenCenterX - (int)label.Font.MeasureString( label.Text ).X / 2;
 
-		    _pmImage.X = screenWidth - _pmImage.Width / 2;  
-            _ciriusImage.X = screenWidth - _ciriusImage.Width / 2;  
-            _igfImage.X = screenWidth - _igfImage.Width / 2;  
-            _sunBurnImage.X = screenWidth - _sunBurnImage.Width / 2;  
-			_bepuPhysicsImage.X = screenWidth - _bepuPhysicsImage.Width / 2;
+		    _pmImage.X = screenCenterX - _pmImage.Width / 2;  
+            _ciriusImage.X = screenCenterX - _ciriusImage.Width / 2;  
+            _igfImage.X = screenCenterX - _igfImage.Width / 2;  
+            _sunBurnImage.X = screenCenterX - _sunBurnImage.Width / 2;  
+			_bepuPhysicsImage.X = screenCenterX - _bepuPhysicsImage.Width / 2;
 
 			catalogue.Add( buttonB );
 			catalogue.Add( textB );

@@ -68,22 +68,22 @@ namespace PastRoller.UI
             _scoringBackgroundImage = new Image("Textures/UI/LannoRix_Score") { IsVisible = false };
             Add(_scoringBackgroundImage);
 
-            _newRecordLabel = new Label("Fonts/04b03b", "NEW RECORD") { IsVisible = false, X = 333, Y = 320 };
+            _newRecordLabel = new Label(GameConfig.DefaultFont, "NEW RECORD") { IsVisible = false, X = HUDConfig.newRecordX, Y = HUDConfig.newRecordY };
             Add(_newRecordLabel);
 
-            _missResultLabel = new Label("Fonts/04b03b", "") { IsVisible = false, X = 1075, Y = 579 };
+            _missResultLabel = new Label(GameConfig.DefaultFont, "") { IsVisible = false, X = HUDConfig.missResultX, Y = HUDConfig.missResultY };
             Add(_missResultLabel);
 
-            _earlyResultLabel = new Label("Fonts/04b03b", "") { IsVisible = false, X = 436, Y = 579 };
+            _earlyResultLabel = new Label(GameConfig.DefaultFont, "") { IsVisible = false, X = HUDConfig.earlyResultX, Y = HUDConfig.earlyResultY };
             Add(_earlyResultLabel);
 
-            _lateResultLabel = new Label("Fonts/04b03b", "") { IsVisible = false, X = 769, Y = 579 };
+            _lateResultLabel = new Label(GameConfig.DefaultFont, "") { IsVisible = false, X = HUDConfig.lateResultX, Y = HUDConfig.lateResultY };
             Add(_lateResultLabel);
 
-            _perfectResultLabel = new Label("Fonts/04b03b", "") { IsVisible = false, X = 130, Y = 579 };
+            _perfectResultLabel = new Label(GameConfig.DefaultFont, "") { IsVisible = false, X = HUDConfig.perfectResultX, Y = HUDConfig.perfectResultY };
             Add(_perfectResultLabel);
 
-            _percentageResultLabel = new Label("Fonts/04b03b", "") { IsVisible = false, X = 704, Y = 320 };
+            _percentageResultLabel = new Label(GameConfig.DefaultFont, "") { IsVisible = false, X = HUDConfig.synchronicityResultX, Y = HUDConfig.synchronicityResultY };
             Add(_percentageResultLabel);
             /*
              * GAME HUD
@@ -92,61 +92,61 @@ namespace PastRoller.UI
             _scoreBackground = new Image("Textures/UI/ScoreBG")
             {
                 IsVisible = false,
-                X = 25,
-                Y = 27
+                X = HUDConfig.scoreBgX,
+                Y = HUDConfig.scoreBgY
             };
             Add(_scoreBackground);
 
-            _pointsLabel = new Label("Fonts/04b03b", "0") { X = 50, Y = 77, IsVisible = false };
+            _pointsLabel = new Label(GameConfig.DefaultFont, "0") { X = HUDConfig.scoreTotalX, Y = HUDConfig.scoreTotalY, IsVisible = false };
             Add(_pointsLabel);
 
-            _livePointsLabel = new Label("Fonts/04b03b", "") {X = (screenWidth - 230), Y = 370, IsVisible = false};
+            _livePointsLabel = new Label(GameConfig.DefaultFont, "") {X = (screenWidth + HUDConfig.scoreCurrentX), Y = HUDConfig.scoreCurrentY, IsVisible = false};
             Add(_livePointsLabel);
             
-            _livesImages = new AnimatedImage[5];
-            _livesEmptyImages = new Image[5];
+            _livesImages = new AnimatedImage[GameConfig.MAX_LIFE];
+            _livesEmptyImages = new Image[GameConfig.MAX_LIFE];
 
-            for(int i =0; i<5;++i)
+            for(int i =0; i<GameConfig.MAX_LIFE;++i)
             {
                 _livesImages[i] = new AnimatedImage("Textures/UI/heartfull_anime", AnimatedImage.Orientation.horizontal, 5, 10, true)
                 {
                     IsVisible = false,
-                    X = (i*-1) * 80 + (screenWidth - 203),
-                    Y = 55,
-                    Scale = new Vector2(0.6f,0.6f)
+                    X = (i*-1) * HUDConfig.hearthSpacing + (screenWidth + HUDConfig.hearthX),
+                    Y = HUDConfig.hearthY,
+                    Scale = new Vector2(HUDConfig.hearthScale,HUDConfig.hearthScale)
                 };
                 Add(_livesImages[i]);
                 _livesEmptyImages[i] = new Image("Textures/UI/heartempty")
                 {
                     IsVisible = false,
-                    X = (i * -1) * 80 + (screenWidth - 203),
-                    Y = 55,
-                    Scale = new Vector2(0.6f, 0.6f)
+                    X = (i * -1) * HUDConfig.hearthSpacing + (screenWidth + HUDConfig.hearthX),
+                    Y = HUDConfig.hearthY,
+                    Scale = new Vector2(HUDConfig.hearthScale, HUDConfig.hearthScale)
                 };
                 Add(_livesEmptyImages[i]);
             }
-            // This starts out different from typical lives only by chance. UpdateMenu redraws the
+            // This starts at the default starting lives. UpdateMenu redraws the
             // hearts whenever Lives differs from this value.
-            currentLives = 2;
+            currentLives = GameConfig.DEFAULT_LIFE;
 
             _gauge = new AnimatedImage("Textures/UI/gauge", AnimatedImage.Orientation.horizontal, 6, 6, false)
                               {
                 IsVisible = false,
-                X = (screenWidth - 137),
-                Y = 22
+                X = (screenWidth + HUDConfig.harmonyX),
+                Y = HUDConfig.harmonyY
             };
             Add(_gauge);
             currentGauge = 0;
             
             _feedImages = new Dictionary<Marker.MarkerState, AnimatedImage>();
 
-            _feedImages.Add(Marker.MarkerState.Miss, new AnimatedImage("Textures/UI/LannoRix_Feed_Miss", AnimatedImage.Orientation.vertical, 5, 10, false) { IsVisible = false, X = screenWidth - 550, Y = 250 });
+            _feedImages.Add(Marker.MarkerState.Miss, new AnimatedImage("Textures/UI/LannoRix_Feed_Miss", AnimatedImage.Orientation.vertical, 5, 10, false) { IsVisible = false, X = screenWidth + HUDConfig.scoreMessageX, Y = HUDConfig.scoreMessageY });
             Add(_feedImages[Marker.MarkerState.Miss]);
-            _feedImages.Add(Marker.MarkerState.Early, new AnimatedImage("Textures/UI/LannoRix_Feed_Early", AnimatedImage.Orientation.vertical, 5, 10, false) { IsVisible = false, X = screenWidth - 550, Y = 250 }); 
+            _feedImages.Add(Marker.MarkerState.Early, new AnimatedImage("Textures/UI/LannoRix_Feed_Early", AnimatedImage.Orientation.vertical, 5, 10, false) { IsVisible = false, X = screenWidth + HUDConfig.scoreMessageX, Y = HUDConfig.scoreMessageY }); 
             Add(_feedImages[Marker.MarkerState.Early]);
-            _feedImages.Add(Marker.MarkerState.Late, new AnimatedImage("Textures/UI/LannoRix_Feed_Late", AnimatedImage.Orientation.vertical, 5, 10, false) { IsVisible = false, X = screenWidth - 550, Y = 250 });
+            _feedImages.Add(Marker.MarkerState.Late, new AnimatedImage("Textures/UI/LannoRix_Feed_Late", AnimatedImage.Orientation.vertical, 5, 10, false) { IsVisible = false, X = screenWidth + HUDConfig.scoreMessageX, Y = HUDConfig.scoreMessageY });
             Add(_feedImages[Marker.MarkerState.Late]);
-            _feedImages.Add(Marker.MarkerState.Perfect, new AnimatedImage("Textures/UI/LannoRix_Feed_Perfect", AnimatedImage.Orientation.vertical, 5, 10, false) { IsVisible = false, X = screenWidth - 550, Y = 250 });
+            _feedImages.Add(Marker.MarkerState.Perfect, new AnimatedImage("Textures/UI/LannoRix_Feed_Perfect", AnimatedImage.Orientation.vertical, 5, 10, false) { IsVisible = false, X = screenWidth + HUDConfig.scoreMessageX, Y = HUDConfig.scoreMessageY });
             Add(_feedImages[Marker.MarkerState.Perfect]);
 
             /*
@@ -159,12 +159,12 @@ namespace PastRoller.UI
                 _narrationStartImage = new Image("Textures/UI/LannoRix_Level" + level + "Splash") { IsVisible = false };
                 Add(_narrationStartImage);
 
-                _scoreCountLabel = new Label("Fonts/04b03b", "0") { X = 529, Y = 390, IsVisible = false };
+                _scoreCountLabel = new Label(GameConfig.DefaultFont, "0") { X = 529, Y = 390, IsVisible = false };
                 Add(_scoreCountLabel);
-                _narrationCountLabel = new Label("Fonts/04b03b", "0") { X = 628, Y = 390, IsVisible = false };
+                _narrationCountLabel = new Label(GameConfig.DefaultFont, "0") { X = 628, Y = 390, IsVisible = false };
                 Add(_narrationCountLabel);
 
-                _zeroLivesLabel = new Label("Fonts/04b03b", "0") { X = 57, Y = 480, IsVisible = false };
+                _zeroLivesLabel = new Label(GameConfig.DefaultFont, "0") { X = HUDConfig.needOneHeartX, Y = HUDConfig.needOneHeartY, IsVisible = false };
                 _zeroLivesLabel.Text = "YOU NEED AT LEAST 1 HEART TO TRAVEL TO THE NEXT ERA";
                 Add(_zeroLivesLabel);
             }
@@ -191,7 +191,7 @@ namespace PastRoller.UI
             _percentageResultLabel.IsVisible = false;
 
 
-            for (int i = 0; i < 5; ++i)
+            for (int i = 0; i < GameConfig.MAX_LIFE; ++i)
             {
                 _livesImages[i].IsVisible = false;
                 _livesEmptyImages[i].IsVisible = false;
@@ -236,7 +236,7 @@ namespace PastRoller.UI
         /// </summary>
         private void ShowLifes(bool value, int life)
         {
-            for (int i = 0; i < 5; ++i)
+            for (int i = 0; i < GameConfig.MAX_LIFE; ++i)
             {
                 _livesImages[i].IsVisible = value && i < life;
                 _livesEmptyImages[i].IsVisible = value && i >= life;
@@ -268,8 +268,8 @@ namespace PastRoller.UI
             ShowGauge(true);
 
             // ActivateScoring moves the points label, so its in-game position is restored here.
-            _pointsLabel.X = 50;
-            _pointsLabel.Y = 77;
+            _pointsLabel.X = HUDConfig.scoreTotalX;
+            _pointsLabel.Y = HUDConfig.scoreTotalY;
         }
 
         public void ActivateLevelTitle()
@@ -302,8 +302,8 @@ namespace PastRoller.UI
             _pointsLabel.IsVisible = true;
 
             // The points label is reused on the results screen at a different position.
-            _pointsLabel.X = 55;
-            _pointsLabel.Y = 320;
+            _pointsLabel.X = HUDConfig.endLevelScoreTotalX;
+            _pointsLabel.Y = HUDConfig.endLevelScoreTotalY;
 
             // This reads the marker states as they are when the method is called, so it must run
             // after the level's markers have been resolved.
@@ -415,7 +415,7 @@ namespace PastRoller.UI
             catalogue.Add(_perfectResultLabel);
             catalogue.Add(_percentageResultLabel);
 
-            for(int i = 0; i < 5; ++i)
+            for(int i = 0; i < GameConfig.MAX_LIFE; ++i)
             {
                 catalogue.Add(_livesImages[i]);
                 catalogue.Add(_livesEmptyImages[i]);
@@ -431,7 +431,7 @@ namespace PastRoller.UI
             var level = ((PlayGameState)Application.GameState).Level;
             // Only levels 1 to 4 have title, splash and count content registered. On other levels
             // those overlays are never added to the catalogue.
-            if (1 <= level && level <= 4)
+            if (1 <= level && level <= GameConfig.MAX_LEVEL)
             {
                 catalogue.Add(_levelTitle);
                 catalogue.Add(_narrationStartImage);
@@ -455,7 +455,7 @@ namespace PastRoller.UI
                 // The multiplier popup stays up for half a second after the latest
                 // ActivateLivePoints. That call resets the clock, so each new hit extends the
                 // popup.
-                if (_livePointsElapsedTime >= 0.5f)
+                if (_livePointsElapsedTime >= HUDConfig.scoreCurrentTime)
                 {
                     _livePointsLabel.IsVisible = false;
                 }

@@ -36,50 +36,50 @@ namespace PastRoller.UI
 			// Starts fully transparent.
 			this.Alpha = 0;
 
-			_levelButtons = new MenuButton[4];
-			for (int i = 0; i < 4; i++)
+			_levelButtons = new MenuButton[GameConfig.MAX_LEVEL];
+			for (int i = 0; i < GameConfig.MAX_LEVEL; i++)
 			{
 				_levelButtons[i] = new MenuButton("LEVEL " + (i + 1), true)
 				{
-					X = 43 + 230 * i,
-					Y = 150
+					X = HUDConfig.hightscoreLevelX + HUDConfig.hightscoreLevelSpacing * i,
+					Y = HUDConfig.hightscoreLevelY
 				};
 				_levelButtons[i].InputRight += OnLevelImageInputRight;
 				_levelButtons[i].InputLeft += OnLevelImageInputLeft;
 				this.Add(_levelButtons[i]);
 			}
 
-			// Levels at or above the highest unlocked Normal level show the locked image; for
+			// Levels above the highest unlocked Normal level show the locked image; for
 			// example, with a max of 2, levels 3 and 4 are locked.
 			var maxAvailableLevel = ((GameApplication)Application.GameState.Application).SaveGame.GetMaxLevel(Difficulty.Normal);
-			_levelImages = new Image[4];
-			for (int i = 0; i < 4; i++)
+			_levelImages = new Image[GameConfig.MAX_LEVEL];
+			for (int i = 0; i < GameConfig.MAX_LEVEL; i++)
 			{
 				if (i < maxAvailableLevel)
 					_levelImages[i] = new Image("Textures/UI/LannoRix_SelectLevel" + (i + 1))
 						{
-							X = 50 + 1300 * i,
-							Y = 260
+							X = HUDConfig.hightscoreLevelImageX + HUDConfig.hightscoreLevelImageSpacing * i,
+							Y = HUDConfig.hightscoreLevelImageY
 						};
 				else
 					_levelImages[i] = new Image("Textures/UI/LannoRix_Level_Locked")
 						{
-							X = 50 + 1300 * i,
-							Y = 260
+							X = HUDConfig.hightscoreLevelImageX + HUDConfig.hightscoreLevelImageSpacing * i,
+							Y = HUDConfig.hightscoreLevelImageY
 						};
 				this.Add(_levelImages[i]);
 			}
-			_rankColumnLabel = new Label("Fonts/04b03b", "RANK");
+			_rankColumnLabel = new Label(GameConfig.DefaultFont, "RANK");
 			this.Add(_rankColumnLabel);
-			_nameColumnLabel = new Label("Fonts/04b03b", "PLAYER NAME");
+			_nameColumnLabel = new Label(GameConfig.DefaultFont, "PLAYER NAME");
 			this.Add(_nameColumnLabel);
-			_scoreColumnLabel = new Label("Fonts/04b03b", "SCORE");
+			_scoreColumnLabel = new Label(GameConfig.DefaultFont, "SCORE");
 			this.Add(_scoreColumnLabel);
-			_rankPlusColumnLabel = new Label("Fonts/04b03b", "RANK+");
+			_rankPlusColumnLabel = new Label(GameConfig.DefaultFont, "RANK+");
 			this.Add(_rankPlusColumnLabel);
-			_namePlusColumnLabel = new Label("Fonts/04b03b", "PLAYER NAME");
+			_namePlusColumnLabel = new Label(GameConfig.DefaultFont, "PLAYER NAME");
 			this.Add(_namePlusColumnLabel);
-			_scorePlusColumnLabel = new Label("Fonts/04b03b", "SCORE+");
+			_scorePlusColumnLabel = new Label(GameConfig.DefaultFont, "SCORE+");
 			this.Add(_scorePlusColumnLabel);
 			_rankLabels = new List<Label>();
 			_nameLabels = new List<Label>();
@@ -89,9 +89,9 @@ namespace PastRoller.UI
 			int index = 1;
 			for (int i = 0; i < 10; i++)
 			{
-				var rankLabel = new Label("Fonts/04b03b", index++.ToString());
-				var nameLabel = new Label("Fonts/04b03b", "NONE");
-				var scoreLabel = new Label("Fonts/04b03b", "0");
+				var rankLabel = new Label(GameConfig.DefaultFont, index++.ToString());
+				var nameLabel = new Label(GameConfig.DefaultFont, "NONE");
+				var scoreLabel = new Label(GameConfig.DefaultFont, "0");
 				_rankLabels.Add(rankLabel);
 				_nameLabels.Add(nameLabel);
 				_scoreLabels.Add(scoreLabel);
@@ -114,7 +114,7 @@ namespace PastRoller.UI
 
 		private void ResetEvents()
 		{
-			for (int i = 0; i < 4; i++)
+			for (int i = 0; i < GameConfig.MAX_LEVEL; i++)
 			{
 				_levelButtons[i].InputRight -= OnLevelImageInputRight;
 				_levelButtons[i].InputLeft -= OnLevelImageInputLeft;
@@ -133,7 +133,7 @@ namespace PastRoller.UI
 
 		private void OnLevelImageInput(bool next)
 		{
-			if ((next && selectedLevel < 4)
+			if ((next && selectedLevel < GameConfig.MAX_LEVEL)
 				|| (!next && selectedLevel > 1))
 			{
 				// A move is ignored while a slide is in progress, so the positions captured below
@@ -143,8 +143,8 @@ namespace PastRoller.UI
 					selectedLevel += next ? 1 : -1;
 					// The start positions are captured once, and each step adds an offset to them,
 					// so positions do not drift over many steps.
-					int[] currentLevelPositions = new int[4];
-					for (int i = 0; i < 4; i++)
+					int[] currentLevelPositions = new int[GameConfig.MAX_LEVEL];
+					for (int i = 0; i < GameConfig.MAX_LEVEL; i++)
 						currentLevelPositions[i] = _levelImages[i].X;
 
 					var currentRankColumnLabelX = _rankColumnLabel.X;
@@ -163,13 +163,13 @@ namespace PastRoller.UI
 					for (int i = 0; i < _scoreLabels.Count; i++)
 						currentScoreLabelsPositions[i] = _scoreLabels[i].X;
 
-					_levelInterpolator = Interpolator.Create(0f, 1300, 0.15f,
+					_levelInterpolator = Interpolator.Create(0f, HUDConfig.hightscoreLevelImageSpacing, 0.15f,
 						(step) =>
 						{
 							// Offset from 0 to 1300 over 0.15 seconds; a negative offset moves
 							// content left to show the next level.
 							var value = (int)(next ? -step.Value : step.Value);
-							for (int i = 0; i < 4; i++)
+							for (int i = 0; i < GameConfig.MAX_LEVEL; i++)
 								_levelImages[i].X = currentLevelPositions[i] + value;
 
 							_rankColumnLabel.X = currentRankColumnLabelX + value;
@@ -204,30 +204,30 @@ namespace PastRoller.UI
 
 		public void RefreshScores()
 		{
-			var highscores = ((GameApplication)Application.Instance).SaveGame.GetHighScoreItems(Difficulty.Normal, this.selectedLevel);
-			var highscores2 = ((GameApplication)Application.Instance).SaveGame.GetHighScoreItems(Difficulty.Plus, this.selectedLevel);
+			var normalHighScores = ((GameApplication)Application.Instance).SaveGame.GetHighScoreItems(Difficulty.Normal, this.selectedLevel);
+			var plusHighScores = ((GameApplication)Application.Instance).SaveGame.GetHighScoreItems(Difficulty.Plus, this.selectedLevel);
 			// Layout is centred on the back buffer width; for example, at 1280 the rank column
 			// sits at 640 - 350 = 290.
 			int screenCenterX = Application.Graphics.PreferredBackBufferWidth / 2;
 
-			_rankColumnLabel.X = screenCenterX + (-350);
-			_rankColumnLabel.Y = 260;
-			_nameColumnLabel.X = screenCenterX + 75 - _nameColumnLabel.Width / 2;
-			_nameColumnLabel.Y = 260;
-			_scoreColumnLabel.X = screenCenterX + 400;
-			_scoreColumnLabel.Y = 260;
+			_rankColumnLabel.X = screenCenterX + HUDConfig.rankColumnLabelX;
+			_rankColumnLabel.Y = HUDConfig.hightscoreLeaderboardY;
+			_nameColumnLabel.X = screenCenterX + HUDConfig.nameColumnLabelX - _nameColumnLabel.Width / 2;
+			_nameColumnLabel.Y = HUDConfig.hightscoreLeaderboardY;
+			_scoreColumnLabel.X = screenCenterX + HUDConfig.scoreColumnLabelX;
+			_scoreColumnLabel.Y = HUDConfig.hightscoreLeaderboardY;
 
-			_rankPlusColumnLabel.X = screenCenterX + (-350);
+			_rankPlusColumnLabel.X = screenCenterX + HUDConfig.rankColumnLabelX;
 			_rankPlusColumnLabel.Y = 460;
-			_namePlusColumnLabel.X = screenCenterX + 75 - _nameColumnLabel.Width / 2;
+			_namePlusColumnLabel.X = screenCenterX + HUDConfig.nameColumnLabelX - _nameColumnLabel.Width / 2;
 			_namePlusColumnLabel.Y = 460;
-			_scorePlusColumnLabel.X = screenCenterX + 400;
+			_scorePlusColumnLabel.X = screenCenterX + HUDConfig.scoreColumnLabelX;
 			_scorePlusColumnLabel.Y = 460;
 
 			// Loops over the ten rows: rows 5 and up read from the Plus list.
 			for (int i = 0; i < _nameLabels.Count; i++)
 			{
-				HighScoreItem item = i < 5 ? highscores[i] : highscores2[i - 5];
+				HighScoreItem item = i < 5 ? normalHighScores[i] : plusHighScores[i - 5];
 
 				_nameLabels[i].Text = item.Name;
 				_scoreLabels[i].Text = item.Score.ToString();
@@ -236,10 +236,10 @@ namespace PastRoller.UI
 			for (int i = 0; i < _rankLabels.Count; i++)
 			{
 				Label label = _rankLabels[i];
-				label.X = screenCenterX + (-350);
+				label.X = screenCenterX + HUDConfig.rankColumnLabelX;
 				// Rows are 25 pixels apart, with a 75-pixel gap before the Plus block; for
 				// example, row 5 is at 260 + 125 + 75 + height.
-				label.Y = 260 + i * 25 + label.Height + (i >= 5 ? 75 : 0);
+				label.Y = HUDConfig.hightscoreLeaderboardY + i * 25 + label.Height + (i >= 5 ? 75 : 0);
 			}
 
 			for (int i = 0; i < _nameLabels.Count; i++)
@@ -247,24 +247,24 @@ namespace PastRoller.UI
 				Label label = _nameLabels[i];
 				// Each name is centred on its own measured width, so the X position depends on the
 				// current text.
-				label.X = screenCenterX + 75 - (int)label.Font.MeasureString(label.Text).X / 2;
-				label.Y = 260 + i * 25 + label.Height + (i >= 5 ? 75 : 0);
+				label.X = screenCenterX + HUDConfig.nameColumnLabelX - (int)label.Font.MeasureString(label.Text).X / 2;
+				label.Y = HUDConfig.hightscoreLeaderboardY + i * 25 + label.Height + (i >= 5 ? 75 : 0);
 			}
 
 			for (int i = 0; i < _scoreLabels.Count; i++)
 			{
 				Label label = _scoreLabels[i];
-				label.X = screenCenterX + 400;
-				label.Y = 260 + i * 25 + label.Height + (i >= 5 ? 75 : 0); 
+				label.X = screenCenterX + HUDConfig.scoreColumnLabelX;
+				label.Y = HUDConfig.hightscoreLeaderboardY + i * 25 + label.Height + (i >= 5 ? 75 : 0); 
 			}
 		}
 
-		public void LoadContent(Indiefreaks.Xna.Core.IContentCatalogue catalogue, ContentManager manager)
+		public void LoadContent(IContentCatalogue catalogue, ContentManager manager)
 		{
-			for (int i = 0; i < 4; i++)
+			for (int i = 0; i < GameConfig.MAX_LEVEL; i++)
 				catalogue.Add(_levelButtons[i]);
 
-			for (int i = 0; i < 4; i++)
+			for (int i = 0; i < GameConfig.MAX_LEVEL; i++)
 				catalogue.Add(_levelImages[i]);
 
 			catalogue.Add(_rankColumnLabel);
@@ -288,7 +288,7 @@ namespace PastRoller.UI
 			this.RefreshScores();
 		}
 
-		public void UnloadContent(Indiefreaks.Xna.Core.IContentCatalogue catalogue)
+		public void UnloadContent(IContentCatalogue catalogue)
 		{
 		}
 	}

@@ -44,13 +44,13 @@ namespace PastRoller.UI
         /// Normal and Selected are not assigned until then.
         /// </summary>
         public LevelSelectionButton(int level, bool locked)
-            : base("Fonts/04b03b", "")
+            : base(GameConfig.DefaultFont, "")
         {
             _level                = level;
             _locked               = locked;
 
             // Level selection skins
-            _lockedSkinNormal   = new ButtonSkin("Textures/UI/LannoRix_Level_Locked", "Fonts/04b03b")
+            _lockedSkinNormal   = new ButtonSkin("Textures/UI/LannoRix_Level_Locked", GameConfig.DefaultFont)
                                         {
                                             BackgroundTextureAlpha = 1, 
                                             TextOffset = new Vector2(0, 0)
@@ -58,13 +58,13 @@ namespace PastRoller.UI
 
             // Half alpha is the only visual cue that a locked button is selected, since both
             // locked skins share one texture.
-            _lockedSkinSelected = new ButtonSkin("Textures/UI/LannoRix_Level_Locked", "Fonts/04b03b")
+            _lockedSkinSelected = new ButtonSkin("Textures/UI/LannoRix_Level_Locked", GameConfig.DefaultFont)
                                         {
                                             BackgroundTextureAlpha = .5f, 
                                             TextOffset = new Vector2(0, 0)
                                         };
 
-            _unlockedSkinNormal = new ButtonSkin("Textures/UI/LannoRix_SelectLevel" + level, "Fonts/04b03b")
+            _unlockedSkinNormal = new ButtonSkin("Textures/UI/LannoRix_SelectLevel" + level, GameConfig.DefaultFont)
                                         {
                                             BackgroundTextureAlpha = 1, 
                                             TextOffset = new Vector2(0, 0)
@@ -72,7 +72,7 @@ namespace PastRoller.UI
 
             // Expects a texture named after the level with an "_Over" suffix; a missing asset
             // fails at load time, not here.
-            _unlockedSkinSelected = new ButtonSkin("Textures/UI/LannoRix_SelectLevel" + level + "_Over", "Fonts/04b03b")
+            _unlockedSkinSelected = new ButtonSkin("Textures/UI/LannoRix_SelectLevel" + level + "_Over", GameConfig.DefaultFont)
                                         {
                                             BackgroundTextureAlpha = 1, 
                                             TextOffset = new Vector2(0, 0)
@@ -107,11 +107,11 @@ namespace PastRoller.UI
                 appli.SoundAndVibrationOnButtonClick();
 
                 float blinkPeriod = 0.1f;
-                bool blinkthree = true;
+                bool repeat = true;
 
                 // Fires every 0.1 s, toggling text colour and background alpha, so the button
                 // flashes about ten times before it is stopped.
-                var blinkTimer = Indiefreaks.Xna.Core.Timer.Create(blinkPeriod, blinkthree, delegate(Indiefreaks.Xna.Core.Timer tick)
+                var blinkTimer = Timer.Create(blinkPeriod, repeat, delegate(Timer tick)
                 {
                     // The comparison relies on the colour being exactly NormalColor or BlinkColor;
                     // any other starting colour becomes NormalColor on the first tick.
@@ -121,7 +121,7 @@ namespace PastRoller.UI
                 });
 
                 // One-shot timer at 1 s that ends the blink and then raises the real click.
-                Indiefreaks.Xna.Core.Timer.Create(1.0f, false, delegate(Indiefreaks.Xna.Core.Timer tick)
+                Timer.Create(1.0f, false, delegate(Timer tick)
                 {
                     blinkTimer.Stop();
                     // The text colour and background alpha go back to the skin's values.

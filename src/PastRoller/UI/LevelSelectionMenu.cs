@@ -55,7 +55,7 @@ namespace PastRoller.UI
 
             // Buttons are laid out 180 pixels apart from x = 100, so with numLevels = 4 the level
             // buttons sit at 280..820 and the outro at 1000.
-            _introButton = new LevelSelectionButton(0,false)
+            _introButton = new LevelSelectionButton(GameConfig.INTRO_LEVEL,false)
             {
                 IsVisible = false,
                 X = 100,
@@ -64,8 +64,8 @@ namespace PastRoller.UI
             this._introButton.Clicked += new EventHandler(this.OnLevelClicked);
             this._introButton.Clicked += new EventHandler(this.OnButtonClicked);
             this._introButton.FocusAcquired += new EventHandler(this.OnButtonFocusAcquired);
-            this._introButton.Tag = 0;
-            this.Add((Control)this._introButton);
+            this._introButton.Tag = GameConfig.INTRO_LEVEL;
+            this.Add(this._introButton);
 
             // Button tags match their level index, which UpdateUnlockedLevels compares against the
             // saved max level.
@@ -82,11 +82,11 @@ namespace PastRoller.UI
                 this._buttons[index - 1].Clicked += new EventHandler(this.OnButtonClicked);
                 this._buttons[index - 1].FocusAcquired += new EventHandler(this.OnButtonFocusAcquired);
                 this._buttons[index - 1].Tag = index;
-                this.Add((Control)this._buttons[index - 1]);
+                this.Add(this._buttons[index - 1]);
             }
             // The outro uses the fixed tag 5 whatever numLevels is, and is unlocked only once the
             // saved max level reaches 5.
-            this._outroButton = new LevelSelectionButton(5,true)
+            this._outroButton = new LevelSelectionButton(GameConfig.OUTRO_LEVEL,true)
             {
                 IsVisible = false,
                 X = 100 + (numLevels + 1) * 180,
@@ -95,12 +95,12 @@ namespace PastRoller.UI
             this._outroButton.Clicked += new EventHandler(this.OnLevelClicked);
             this._outroButton.Clicked += new EventHandler(this.OnButtonClicked);
             this._outroButton.FocusAcquired += new EventHandler(this.OnButtonFocusAcquired);
-            this._outroButton.Tag = 5;
-            this.Add((Control)this._outroButton);
+            this._outroButton.Tag = GameConfig.OUTRO_LEVEL;
+            this.Add(this._outroButton);
 
             // All controls start hidden; LoadContent shows the buttons once their content is
             // registered.
-            cheatCodeLabel = new Label("Fonts/04b03b", "BOOST")
+            cheatCodeLabel = new Label(GameConfig.DefaultFont, "BOOST")
             {
                 IsVisible = false,
                 X = 100,
@@ -108,7 +108,7 @@ namespace PastRoller.UI
             };
             this.Add(cheatCodeLabel);
 
-            bestScore = new Label("Fonts/04b03b", "BEST SCORE : ")
+            bestScore = new Label(GameConfig.DefaultFont, "BEST SCORE : ")
             {
                 IsVisible = false,
                 X = 280,
@@ -117,7 +117,7 @@ namespace PastRoller.UI
             this.Add(bestScore);
             // This X is recomputed in LoadContent, where the label width is known after its font
             // is loaded.
-            bestScoreValue = new Label("Fonts/04b03b", "0")
+            bestScoreValue = new Label(GameConfig.DefaultFont, "0")
             {
                 IsVisible = false,
                 X = (bestScore.X + bestScore.Width + 5),
@@ -157,11 +157,11 @@ namespace PastRoller.UI
             this._outroButton.Clicked -= new EventHandler(this.OnButtonClicked);
             this._outroButton.FocusAcquired -= new EventHandler(this.OnButtonFocusAcquired);
             // Clearing the public events drops every outside subscriber at once.
-            this.LevelClicked = (EventHandler)null;
-            this.ButtonFocusAcquired = (EventHandler)null;
-            this.ButtonClicked = (EventHandler)null;
-            this.CheatCodeXSuccess = (EventHandler)null;
-            this.CheatCodeYSuccess = (EventHandler)null;
+            this.LevelClicked = null;
+            this.ButtonFocusAcquired = null;
+            this.ButtonClicked = null;
+            this.CheatCodeXSuccess = null;
+            this.CheatCodeYSuccess = null;
         }
 
         /// <summary>
@@ -192,7 +192,7 @@ namespace PastRoller.UI
             {
                if (levelSelectionButton.Tag <= maxLevel) levelSelectionButton.Unlock();
             }
-            if (5 <= maxLevel) _outroButton.Unlock();
+            if (GameConfig.OUTRO_LEVEL <= maxLevel) _outroButton.Unlock();
         }
 
         public event EventHandler LevelClicked;
@@ -243,12 +243,12 @@ namespace PastRoller.UI
         private void OnButtonFocusAcquired(object sender, EventArgs e)
         {
             if (this.ButtonFocusAcquired != null)
-                this.ButtonFocusAcquired((object)this, EventArgs.Empty);
+                this.ButtonFocusAcquired(this, EventArgs.Empty);
 
-            int tag = (int)((LevelSelectionButton)sender).Tag;
+            int tag = ((LevelSelectionButton)sender).Tag;
 
             // Only the level buttons 1..4 have high scores; intro and outro hide the readout.
-            if ((tag >= 1) && (tag <= 4))
+            if ((tag >= 1) && (tag <= GameConfig.MAX_LEVEL))
             {
                 bestScore.IsVisible = true;
                 bestScoreValue.IsVisible = true;
@@ -268,7 +268,7 @@ namespace PastRoller.UI
         private void OnButtonClicked(object sender, EventArgs e)
         {
             if (this.ButtonClicked != null)
-                this.ButtonClicked((object)this, EventArgs.Empty);
+                this.ButtonClicked(this, EventArgs.Empty);
         }
 
         public void ActivateCheatCodeX()
@@ -301,18 +301,18 @@ namespace PastRoller.UI
 
         public void LoadContent(IContentCatalogue catalogue, ContentManager manager)
         {
-            catalogue.Add((IContentHost)this._introButton);
+            catalogue.Add(this._introButton);
             for (int index = 0; index < numLevels; ++index)
             {
-                catalogue.Add((IContentHost)this._buttons[index]);
+                catalogue.Add(this._buttons[index]);
                 this._buttons[index].IsVisible = true;
             }
-            catalogue.Add((IContentHost)this._outroButton);
-            catalogue.Add((IContentHost)this.cheatCodeLabel);
-            catalogue.Add((IContentHost)this.bestScore);
+            catalogue.Add(this._outroButton);
+            catalogue.Add(this.cheatCodeLabel);
+            catalogue.Add(this.bestScore);
             // Done after the label is in the catalogue so Width reflects the loaded font.
             this.bestScoreValue.X = this.bestScore.X + this.bestScore.Width + 5;
-            catalogue.Add((IContentHost)this.bestScoreValue);
+            catalogue.Add(this.bestScoreValue);
             this._introButton.IsVisible = true;
             this._outroButton.IsVisible = true;
         }

@@ -19,11 +19,11 @@ namespace PastRoller.UI
 
         public int Tag { get; set; }
 
-        public MenuButton(string text, bool locked) : base("Fonts/04b03b", text)
+        public MenuButton(string text, bool locked) : base(GameConfig.DefaultFont, text)
         {
             _locked = locked;
 
-            Selected = new ButtonSkin("Textures/UI/SelectedMenuItemBackground", "Fonts/04b03b")
+            Selected = new ButtonSkin("Textures/UI/SelectedMenuItemBackground", GameConfig.DefaultFont)
                            {
                                BackgroundTextureAlpha = 0.75f,
                                TextOffset = new Vector2(-68, -20),
@@ -42,12 +42,12 @@ namespace PastRoller.UI
             ((Screen) Parent).HasFocus = false;
             GameApplication app = (GameApplication) Application.Instance;
             app.SoundAndVibrationOnButtonClick();
-            const float Blink = 0.1f;
-            bool blink = true;
+            const float BlinkPeriod = 0.1f;
+            bool repeat = true;
 
             // Every 0.1 seconds the text colour and background alpha toggle, giving about ten
             // toggles before the one second timer stops them.
-            Timer blinkTimer = Timer.Create(Blink, blink,
+            Timer blinkTimer = Timer.Create(BlinkPeriod, repeat,
                                 tick =>
                                     {
                                         Selected.TextColor = Selected.TextColor == NormalColor ? BlinkColor : NormalColor;

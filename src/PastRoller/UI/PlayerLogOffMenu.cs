@@ -13,7 +13,7 @@ namespace PastRoller.UI
     {
         private readonly Image _backgroundImage;
         private readonly Label _playerLogOffLabel;
-        private readonly Label _playerLogOffLabel2;
+        private readonly Label _redirectingLabel;
         private readonly Label _playerLogOffTimerLabel;
 
         public PlayerLogOffMenu()
@@ -22,13 +22,13 @@ namespace PastRoller.UI
             // A one-pixel texture tinted black at 90% opacity; LoadContent scales it up to the
             // back buffer so it dims the whole screen.
             _backgroundImage = new Image("Textures/UI/1pixel") {Color = Color.Black*0.9f};
-            _playerLogOffLabel = new Label("Fonts/04b03b", "YOU WERE SIGNED OUT OF YOUR PROFILE.");
-            _playerLogOffLabel2 = new Label("Fonts/04b03b", "NOW REDIRECTING YOU TO THE \"PRESS START\" SCREEN.");
-            _playerLogOffTimerLabel = new Label("Fonts/04b03b", "0");
+            _playerLogOffLabel = new Label(GameConfig.DefaultFont, "YOU WERE SIGNED OUT OF YOUR PROFILE.");
+            _redirectingLabel = new Label(GameConfig.DefaultFont, "NOW REDIRECTING YOU TO THE \"PRESS START\" SCREEN.");
+            _playerLogOffTimerLabel = new Label(GameConfig.DefaultFont, "0");
 
             Add(_backgroundImage);
             Add(_playerLogOffLabel);
-            Add(_playerLogOffLabel2);
+            Add(_redirectingLabel);
             Add(_playerLogOffTimerLabel);
         }
 
@@ -53,7 +53,7 @@ namespace PastRoller.UI
                                                  Application.Graphics.PreferredBackBufferHeight);
 
             catalogue.Add(_playerLogOffLabel);
-            catalogue.Add(_playerLogOffLabel2);
+            catalogue.Add(_redirectingLabel);
             catalogue.Add(_playerLogOffTimerLabel);
 
             var viewPortWidth = Application.Graphics.GraphicsDevice.Viewport.Width;
@@ -64,13 +64,13 @@ namespace PastRoller.UI
             _playerLogOffLabel.X = (viewPortWidth - _playerLogOffLabel.Width)/2;
             _playerLogOffLabel.Y = (preferredBackBufferHeight - _playerLogOffLabel.Height)/2;
 
-            _playerLogOffLabel2.X = (viewPortWidth - _playerLogOffLabel2.Width)/2;
+            _redirectingLabel.X = (viewPortWidth - _redirectingLabel.Width)/2;
             // Each line sits 35 pixels below the one above, so the timer ends up 70 pixels below
             // the first line.
-            _playerLogOffLabel2.Y = _playerLogOffLabel.Y + 35;
+            _redirectingLabel.Y = _playerLogOffLabel.Y + 35;
 
             _playerLogOffTimerLabel.X = (viewPortWidth - _playerLogOffTimerLabel.Width)/2;
-            _playerLogOffTimerLabel.Y = _playerLogOffLabel2.Y + 35;
+            _playerLogOffTimerLabel.Y = _redirectingLabel.Y + 35;
         }
 
         public void UnloadContent(IContentCatalogue catalogue)

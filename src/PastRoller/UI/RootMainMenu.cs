@@ -71,7 +71,7 @@ namespace PastRoller.UI
             Add(_storyPlusMenuItemUnlocked);
             // The locked entry is a plain gray Label rather than a MenuButton, so it cannot be
             // clicked.
-            _storyPlusMenuItemLocked = new Label("Fonts/04b03b", "STORY+") { IsVisible = false };
+            _storyPlusMenuItemLocked = new Label(GameConfig.DefaultFont, "STORY+") { IsVisible = false };
             ((Label)_storyPlusMenuItemLocked).TextColor = Color.Gray;
             Add(_storyPlusMenuItemLocked);
 
@@ -176,7 +176,7 @@ namespace PastRoller.UI
         /// </summary>
         public void UpdateUnlockedContent()
         {
-            // Any difficulty above StoryMode unlocks STORY+.
+            // Any difficulty above Normal unlocks STORY+.
             if (((GameApplication) Application.GameState.Application).SaveGame.Difficulty > Difficulty.Normal)
             {
                 _storyPlusMenuItemUnlocked.IsVisible = true;
@@ -401,11 +401,11 @@ namespace PastRoller.UI
             
             catalogue.Add(_exitMenuItem);
 
-            _storyMenuItem.X = 70;
-            _storyMenuItem.Y = 240;
+            _storyMenuItem.X = MainMenuConfig.mainMenuButtonX;
+            _storyMenuItem.Y = MainMenuConfig.mainMenuStoryY;
 
-            _storyPlusMenuItemUnlocked.X = 70;
-            _storyPlusMenuItemUnlocked.Y = 280;
+            _storyPlusMenuItemUnlocked.X = MainMenuConfig.mainMenuButtonX;
+            _storyPlusMenuItemUnlocked.Y = MainMenuConfig.mainMenuStoryPlusY;
 
             // The locked label is placed differently from the unlocked button, which offsets its
             // text through its skin.
@@ -422,23 +422,23 @@ namespace PastRoller.UI
                 _storyPlusMenuItemLocked.IsVisible = true;
             }
 
-            _highScoresMenuItem.X = 70;
-            _highScoresMenuItem.Y = 340;
+            _highScoresMenuItem.X = MainMenuConfig.mainMenuButtonX;
+            _highScoresMenuItem.Y = MainMenuConfig.mainMenuHighscoreY;
 
-            _controlsMenuItem.X = 70;
-            _controlsMenuItem.Y = 380;
+            _controlsMenuItem.X = MainMenuConfig.mainMenuButtonX;
+            _controlsMenuItem.Y = MainMenuConfig.mainMenuControlsY;
 
-            _creditsMenuItem.X = 70;
-            _creditsMenuItem.Y = 420;
+            _creditsMenuItem.X = MainMenuConfig.mainMenuButtonX;
+            _creditsMenuItem.Y = MainMenuConfig.mainMenuCreditsY;
 
             if(Guide.IsTrialMode)
             {
-                _trialMenuItem.X = 70;
-                _trialMenuItem.Y = 480;       
+                _trialMenuItem.X = MainMenuConfig.mainMenuButtonX;
+                _trialMenuItem.Y = MainMenuConfig.mainMenuTrialY;       
             }
 
-            _exitMenuItem.X = 70;
-            _exitMenuItem.Y = 540;
+            _exitMenuItem.X = MainMenuConfig.mainMenuButtonX;
+            _exitMenuItem.Y = MainMenuConfig.mainMenuExitY;
         }
 
         public void UnloadContent(IContentCatalogue catalogue)

@@ -40,10 +40,10 @@ namespace PastRoller.UI
 			_backgroundImage = new Image( "Textures/UI/BuyScreen" );
 
 			// Create menu entries buttons
-			_buyGameMenuItem = new MenuButton( "UNLOCK FULL GAME", false ) { X = 49, Y = 300 };
+			_buyGameMenuItem = new MenuButton( "UNLOCK FULL GAME", false ) { X = HUDConfig.buyMenuBuyButtonX, Y = HUDConfig.buyMenuBuyButtonY };
 			_buyGameMenuItem.Clicked += OnBuyGameMenuItemClickked;
 
-			_cancelMenuItem = new MenuButton( "RETURN TO MAIN MENU", false ) { X = 49, Y = 500 };
+			_cancelMenuItem = new MenuButton( "RETURN TO MAIN MENU", false ) { X = HUDConfig.buyMenuCancelButtonX, Y = HUDConfig.buyMenuCancelButtonY };
 			_cancelMenuItem.Clicked += OnCancelMenuItemClicked;
 			// The controller back button takes the same path as the return button, so both raise
 			// PurchaseCancelled.
@@ -60,8 +60,8 @@ namespace PastRoller.UI
 			int screenHeight = Application.Graphics.GraphicsDevice.Viewport.Height;
 			buttonA = new Image( "Textures/Buttons/xboxControllerButtonA" ) { X = screenWidth - 180, Y = screenHeight - 60 };
 			buttonB = new Image( "Textures/Buttons/xboxControllerButtonB" ) { X = screenWidth - 360, Y = screenHeight - 60 };
-			textA = new Label( "Fonts/04b03b", "NEXT" ) { X = screenWidth - 140, Y = screenHeight - 60 + 3 };
-			textB = new Label( "Fonts/04b03b", "BACK" ) { X = screenWidth - 320, Y = screenHeight - 60 + 3 };
+			textA = new Label( GameConfig.DefaultFont, "NEXT" ) { X = screenWidth - 140, Y = screenHeight - 60 + 3 };
+			textB = new Label( GameConfig.DefaultFont, "BACK" ) { X = screenWidth - 320, Y = screenHeight - 60 + 3 };
 			Add( buttonA );
 			Add( buttonB );
 			Add( textA );
