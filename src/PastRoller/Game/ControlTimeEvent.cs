@@ -40,7 +40,7 @@ namespace PastRoller.Game
         public override void OnBeginTimeEvent()
         {
             base.OnBeginTimeEvent();
-            ((Agent)((PlayGameState)Application.GameState).Player).Enabled = false;
+            ((PlayGameState)Application.GameState).Player.Enabled = false;
             ((PlayGameState)Application.GameState).ActivateControllerLocked();
         }
 
@@ -77,7 +77,7 @@ namespace PastRoller.Game
         public override void OnEndTimeEvent()
         {
             base.OnEndTimeEvent();
-            ((Agent)((PlayGameState)Application.GameState).Player).Enabled = true;
+            ((PlayGameState)Application.GameState).Player.Enabled = true;
             ((PlayGameState)Application.GameState).DeactivateControllerLocked();
 
             switch (Action)

@@ -79,9 +79,9 @@ namespace PastRoller.Game
 
             // Ratio is 0 at StartTime and 1 at EndTime, measured against total game time; a
             // zero-length event divides by zero.
-            var eventDuration = (float)gameTime.TotalGameTime.TotalSeconds - StartTime;
-            var eventLength = EndTime - StartTime;
-            var ratio = eventDuration/eventLength;
+            var elapsedTime = (float)gameTime.TotalGameTime.TotalSeconds - StartTime;
+            var totalTime = EndTime - StartTime;
+            var ratio = elapsedTime/totalTime;
 
             _sceneEnvironment.FogEnabled = Enabled;
             _sceneEnvironment.FogColor = Color;

@@ -23,14 +23,14 @@ namespace PastRoller.Game
 			this.audioIsPaused = false;
 			// Content is preloaded through the game state, so LoadContent runs later and
 			// soundEffectInstance stays null until then.
-			Indiefreaks.Xna.Core.Application.GameState.PreLoad(this);
+			Application.GameState.PreLoad(this);
 		}
 
 		public override void Update(GameTime gameTime)
 		{
 			if (soundEffectInstance != null)
 			{
-				if (Indiefreaks.Xna.Core.Application.SunBurn.Editor.EditorAttached || GameApplication.IsPaused)
+				if (Application.SunBurn.Editor.EditorAttached || GameApplication.IsPaused)
 				{
 					audioIsPaused = true;
 					soundEffectInstance.Pause();
@@ -56,7 +56,7 @@ namespace PastRoller.Game
 			}
 		}
 
-		public void LoadContent(Indiefreaks.Xna.Core.IContentCatalogue catalogue, Microsoft.Xna.Framework.Content.ContentManager manager)
+		public void LoadContent(IContentCatalogue catalogue, ContentManager manager)
 		{
 			soundEffect = manager.Load<SoundEffect>("Sounds/" + _soundName);
 			// The instance is created once, so reloading content keeps the existing instance and
@@ -64,25 +64,25 @@ namespace PastRoller.Game
 			if (soundEffectInstance == null)
 			{
 				soundEffectInstance = soundEffect.CreateInstance();
-				float index = ((PlayGameState)Indiefreaks.Xna.Core.Application.GameState).SpeedUp;
+				float speedUp = ((PlayGameState)Application.GameState).SpeedUp;
 				// Exact float comparison against the level speed-up factor; any other value leaves
 				// the pitch at its default.
-				if (index == 1.25f)
+				if (speedUp == 1.25f)
 				{
 					soundEffectInstance.Pitch = 0.320f;
 				}
-				else if (index == 1.5f)
+				else if (speedUp == 1.5f)
 				{
 					soundEffectInstance.Pitch = 0.582f;
 				}
-				else if (index == 1.75f)
+				else if (speedUp == 1.75f)
 				{
 					soundEffectInstance.Pitch = 0.807f;
 				}
 			}
 		}
 
-		public void UnloadContent(Indiefreaks.Xna.Core.IContentCatalogue catalogue)
+		public void UnloadContent(IContentCatalogue catalogue)
 		{
 		}
 

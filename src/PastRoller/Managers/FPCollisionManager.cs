@@ -95,11 +95,11 @@ namespace PastRoller.Managers
 					    var distanceBetweenPointAndCurrentPosition = (x - collisionPoints[orderedCollisionPoints[i - 1]].X);
 					    // Fraction of the way from the previous point to this one; e.g. points at
 					    // 0 and 10, x = 2.5 gives 0.25.
-					    var currentPosition = distanceBetweenPointAndCurrentPosition/distanceBetweenPoints;
+					    var fraction = distanceBetweenPointAndCurrentPosition/distanceBetweenPoints;
 
                         // calculate y
                         var lerpedY = MathHelper.Lerp(collisionPoints[orderedCollisionPoints[i - 1]].Y,
-                            collisionPoints[orderedCollisionPoints[i]].Y, currentPosition);
+                            collisionPoints[orderedCollisionPoints[i]].Y, fraction);
 
 					    // Z is copied from the right-hand point instead of being interpolated.
 					    return new Vector3(x,

@@ -133,12 +133,11 @@ namespace PastRoller.Managers
 					this.elapsedTime += (float)gametime.ElapsedGameTime.TotalSeconds;
 					foreach (var t in orderedTimes)
 					{
-						var resTime = (float)t;
 						// Every time at or before the clock is processed again each frame; because
 						// the list is sorted, the scan stops at the first time in the future.
-						if (resTime <= this.elapsedTime)
+						if (t <= this.elapsedTime)
 						{
-							foreach (var timeevent in _timeEvents[resTime])
+							foreach (var timeevent in _timeEvents[t])
 							{
 								// Game time is converted to 100-nanosecond ticks, so 1.5 seconds
 								// becomes 15,000,000 ticks.

@@ -11,9 +11,9 @@ namespace PastRoller.SceneEntities
 		{
 			// Scores 100 for a perfect hit and 50 for a near one, with a margin of 0.7, using
 			// particle system 2 and the B button.
-			PerfectPoints = 100;
-			AlmostPoints = 50;
-			Margin = 0.7f;
+			PerfectPoints = MarkerConfig.ExpandPerfectPoints;
+			AlmostPoints = MarkerConfig.ExpandAlmostPoints;
+			Margin = MarkerConfig.ExpandMargin;
 			_markerParticleTrigger.ParticleSystemIndex = 2;
 		}
 

@@ -12,12 +12,9 @@ namespace PastRoller.SceneEntities
         public EndShrinkMarker()
             : base()
         {
-            // Same point values and margin as the ShrinkPerfectPoints, ShrinkAlmostPoints and
-            // ShrinkMargin entries in MarkerConfig, but typed here separately, so changing one
-            // does not change the other.
-            PerfectPoints = 100;
-            AlmostPoints = 50;
-            Margin = 0.7f;
+            PerfectPoints = MarkerConfig.ShrinkPerfectPoints;
+            AlmostPoints = MarkerConfig.ShrinkAlmostPoints;
+            Margin = MarkerConfig.ShrinkMargin;
             _markerParticleTrigger.ParticleSystemIndex = 3;
         }
 

@@ -8,11 +8,11 @@ namespace PastRoller.SceneEntities
     {
         public HightJumpMarker()
         {
-            PerfectPoints = 100;
-            AlmostPoints = 50;
+            PerfectPoints = MarkerConfig.HightJumpPerfectPoints;
+            AlmostPoints = MarkerConfig.HightJumpAlmostPoints;
             // Slightly wider timing margin than StartShrinkMarker, with a separate particle
             // effect.
-            Margin = 0.75f;
+            Margin = MarkerConfig.HightJumpMargin;
             _markerParticleTrigger.ParticleSystemIndex = 4;
         }
 

@@ -25,12 +25,12 @@ namespace PastRoller.SceneEntities
         public JumpMarker()
         {
             // Default value
-            PerfectPoints = 100;
+            PerfectPoints = MarkerConfig.JumpPerfectPoints;
             // Hits scored as "almost" earn half the points of a perfect hit.
-            AlmostPoints = 50;
+            AlmostPoints = MarkerConfig.JumpAlmostPoints;
             // Margin is assigned like the point values here as this marker's default setting; its
             // unit is defined by the Marker base class.
-            Margin = 0.7f;
+            Margin = MarkerConfig.JumpMargin;
             // Particle
             _markerParticleTrigger.ParticleSystemIndex = 1;
         }

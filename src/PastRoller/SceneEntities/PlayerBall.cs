@@ -42,33 +42,33 @@ namespace PastRoller.SceneEntities
         /// The movement, jump and scale rates below are multiplied by speedUp wherever they are
         /// used, so the whole ball runs faster together.
         /// </summary>
-        private float speed = 30;
+        private float speed = PlayerConfig.Speed;
         private float speedUp = 1;
-        private float rollingSpeed = 15;
+        private float rollingSpeed = PlayerConfig.RollingSpeed;
 
         private float startY = 0;
 
-        private float jumpSpeed = 36;
-        private float jumpHeight = 5;
-        private float jumpSmooth = 30;
+        private float jumpSpeed = PlayerConfig.JumpSpeed;
+        private float jumpHeight = PlayerConfig.JumpHeight;
+        private float jumpSmooth = PlayerConfig.JumpSmooth;
 
-        private float highJumpSpeed = 45;
-        private float highJumpHeight = 9;
-        private float highJumpSmooth = 38;
+        private float highJumpSpeed = PlayerConfig.HighJumpSpeed;
+        private float highJumpHeight = PlayerConfig.HighJumpHeight;
+        private float highJumpSmooth = PlayerConfig.HighJumpSmooth;
 
-        private float shrinkSpeed = 50;
+        private float shrinkSpeed = PlayerConfig.ShrinkSpeed;
         /// <summary>
         /// Shrink scales by 0.9 per step, so eight steps leave about 0.43 of the size; expand uses
         /// 1.07 per step, about 1.72 after eight.
         /// </summary>
-        private float shrinkSteps = 8;
-        private float shrinkScale = 0.9f;
+        private float shrinkSteps = PlayerConfig.ShrinkSteps;
+        private float shrinkScale = PlayerConfig.ShrinkScale;
 
-        private float expandSpeed = 75;
-        private float expandSteps = 8f;
-        private float expandScale = 1.07f;
+        private float expandSpeed = PlayerConfig.ExpandSpeed;
+        private float expandSteps = PlayerConfig.ExpandSteps;
+        private float expandScale = PlayerConfig.ExpandScale;
 
-        private float deathZoneOffset = 5;
+        private float deathZoneOffset = PlayerConfig.DeathZoneOffset;
 
         private bool increaseJump = false;
         private bool isMoving = false;
@@ -297,10 +297,10 @@ namespace PastRoller.SceneEntities
                 var currentJumpSpeed = (jumpType == JumpType.NormalJump ? jumpSpeed : highJumpSpeed)*speedUp;
                 var currentJumpSmooth = jumpType == JumpType.NormalJump ? jumpSmooth : highJumpSmooth;
 
-                var JumpCoords = translation.Y - startY;
+                var jumpRise = translation.Y - startY;
                 // Progress through the jump is clamped to the range 0 to 1. For example, a rise of
                 // 2.5 in a normal jump of height 5 gives 0.5.
-                var jumpMultiplier = (float) System.Math.Max(0, System.Math.Min(1, JumpCoords/currentJumpHeight));
+                var jumpMultiplier = System.Math.Max(0, System.Math.Min(1, jumpRise/currentJumpHeight));
 
                 // The speed eases linearly from speed plus smooth at the start to speed minus
                 // smooth at the peak. For a normal jump at speedUp 1 that is 66 falling to 6 units
@@ -312,7 +312,7 @@ namespace PastRoller.SceneEntities
                 translation.Y += delta;
                 // This checks the height from before this frame's step, so the ball can overshoot
                 // for one frame before it is snapped to the peak.
-                if (increaseJump && JumpCoords >= currentJumpHeight)
+                if (increaseJump && jumpRise >= currentJumpHeight)
                 {
                     translation.Y = startY + currentJumpHeight;
                     increaseJump = false;

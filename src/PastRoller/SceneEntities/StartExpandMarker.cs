@@ -11,10 +11,10 @@ namespace PastRoller.SceneEntities
         {
             // Perfect and almost scores, the hit margin and the hold rate for this marker;
             // particle system 2 is its effect.
-            PerfectPoints = 100;
-            AlmostPoints = 50;
-            Margin = 0.7f;
-            PointsPerSecond = 50;
+            PerfectPoints = MarkerConfig.ExpandPerfectPoints;
+            AlmostPoints = MarkerConfig.ExpandAlmostPoints;
+            Margin = MarkerConfig.ExpandMargin;
+            PointsPerSecond = MarkerConfig.ExpandPointsPerSecond;
             _markerParticleTrigger.ParticleSystemIndex = 2;
         }
 

@@ -33,7 +33,7 @@ namespace PastRoller.SceneEntities
         /// </summary>
         public override void RenderCustomPass(ISceneState scenestate)
         {
-            if (((Agent)((PlayGameState)Application.GameState).Player).Enabled && (State == MarkerState.Waiting))
+            if (((PlayGameState)Application.GameState).Player.Enabled && (State == MarkerState.Waiting))
             {
                 PlayerBall ball = ((PlayGameState)Application.GameState).PlayerBall;
 
@@ -85,8 +85,7 @@ namespace PastRoller.SceneEntities
         /// </summary>
         public int ComputeLivePoints(float duration) 
         {
-            float livepoints = 0;
-            livepoints = (float)(PointsPerSecond * duration) + _livePointsFraction;
+            float livepoints = PointsPerSecond * duration + _livePointsFraction;
             _livePointsFraction = livepoints - (int)livepoints;
             return (int)livepoints;
         }
@@ -95,7 +94,7 @@ namespace PastRoller.SceneEntities
         {
             base.Update(gametime);
             // Only the start marker of the trail being held adds its points.
-            if (((Agent)((PlayGameState)Application.GameState).Player).Enabled && ((PlayGameState)Application.GameState).Player.OnTrail && ((PlayGameState)Application.GameState).Player.TrailMarker == this)
+            if (((PlayGameState)Application.GameState).Player.Enabled && ((PlayGameState)Application.GameState).Player.OnTrail && ((PlayGameState)Application.GameState).Player.TrailMarker == this)
             {
                 if (GetInputButton().IsReleased)
                 {

@@ -17,10 +17,10 @@ namespace PastRoller.SceneEntities
         {
             // Point values and margin override the StartMarker defaults; the particle index
             // selects which marker effect this entity fires.
-            PerfectPoints = 100;
-            AlmostPoints = 50;
-            Margin = 0.7f;
-            PointsPerSecond = 50;
+            PerfectPoints = MarkerConfig.ShrinkPerfectPoints;
+            AlmostPoints = MarkerConfig.ShrinkAlmostPoints;
+            Margin = MarkerConfig.ShrinkMargin;
+            PointsPerSecond = MarkerConfig.ShrinkPointsPerSecond;
             _markerParticleTrigger.ParticleSystemIndex = 3;
         }
 

@@ -31,7 +31,7 @@ namespace Indiefreaks.Xna.Input
         };
 
         private readonly List<Vibration> _vibrations = new List<Vibration>();
-        private XButtons _down;
+        private XButtons _previousDown;
         private bool _connected;
         private bool _vibrating;
 
@@ -77,9 +77,9 @@ namespace Indiefreaks.Xna.Input
                     leftStick.Y = keyboard.IsKeyDown(Keys.Up) ? 1f : -1f;
             }
 
-            Buttons = new InputButtons(_down, down);
+            Buttons = new InputButtons(_previousDown, down);
             ThumbSticks = new InputThumbSticks(leftStick);
-            _down = down;
+            _previousDown = down;
 
             if (_connected && !pad.IsConnected)
                 Disconnected?.Invoke(this, EventArgs.Empty);

@@ -129,20 +129,20 @@ namespace PastRoller.Components.Sunburn
                         if (vibrationEvent.bpm > 0)
                         {
                             // Parse motor
-                            PastRoller.Game.VibrationTimeEvent.VibrationMotor motor;
+                            VibrationTimeEvent.VibrationMotor motor;
                             switch (vibrationEvent.motor)
                             {
                                 case "Left":
-                                    motor = PastRoller.Game.VibrationTimeEvent.VibrationMotor.Left;
+                                    motor = VibrationTimeEvent.VibrationMotor.Left;
                                     break;
                                 case "Right":
-                                    motor = PastRoller.Game.VibrationTimeEvent.VibrationMotor.Right;
+                                    motor = VibrationTimeEvent.VibrationMotor.Right;
                                     break;
                                 case "Both":
-                                    motor = PastRoller.Game.VibrationTimeEvent.VibrationMotor.Both;
+                                    motor = VibrationTimeEvent.VibrationMotor.Both;
                                     break;
                                 case "Alternate":
-                                    motor = PastRoller.Game.VibrationTimeEvent.VibrationMotor.Alternate;
+                                    motor = VibrationTimeEvent.VibrationMotor.Alternate;
                                     break;
                                 default:
                                     // An unknown motor name throws, which stops the whole loop, so
@@ -215,25 +215,25 @@ namespace PastRoller.Components.Sunburn
                     else if (timeEvent is ControlEvent)
                     {
                         ControlEvent controlEvent = (timeEvent as ControlEvent);
-                        PastRoller.Game.ControlTimeEvent.ControlAction action;
+                        ControlTimeEvent.ControlAction action;
                         switch (controlEvent.action)
                         {
                             case "None":
-                                action = PastRoller.Game.ControlTimeEvent.ControlAction.None;
+                                action = ControlTimeEvent.ControlAction.None;
                                 break;
                             case "Jump":
-                                action = PastRoller.Game.ControlTimeEvent.ControlAction.Jump;
+                                action = ControlTimeEvent.ControlAction.Jump;
                                 break;
                             // The string must be spelled "HightJump", as in the enum. The
                             // corrected spelling would fall through to the throw.
                             case "HightJump":
-                                action = PastRoller.Game.ControlTimeEvent.ControlAction.HightJump;
+                                action = ControlTimeEvent.ControlAction.HightJump;
                                 break;
                             case "Shrink":
-                                action = PastRoller.Game.ControlTimeEvent.ControlAction.Shrink;
+                                action = ControlTimeEvent.ControlAction.Shrink;
                                 break;
                             case "Expand":
-                                action = PastRoller.Game.ControlTimeEvent.ControlAction.Expand;
+                                action = ControlTimeEvent.ControlAction.Expand;
                                 break;
                             default:
                                 // As with the motor names, an unknown action throws and aborts

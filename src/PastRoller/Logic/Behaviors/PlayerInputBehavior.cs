@@ -23,7 +23,7 @@ namespace PastRoller.Logic.Behaviors
         /// The gap is divided by SpeedUp in the constructor, so buffered presses expire sooner at
         /// higher speed.
         /// </summary>
-        private float inputGap = 0.2f;
+        private float inputGap = PlayerConfig.InputGap;
 
         public PlayerInputBehavior(int level)
         {

@@ -242,10 +242,10 @@ namespace Indiefreaks.Xna.Rendering.Gui
 			case Orientation.horizontal:
 				// The source rectangle steps across the sheet by frameWidth for each frame.
 				// Example: frame 2 of 64-pixel frames starts at x = 128.
-				spriteRenderer.Draw(_texture, new Rectangle(0, 0, Width, Height),new Rectangle((int)(currentFrame*frameWidth),0, frameWidth, frameHeight), Color);			
+				spriteRenderer.Draw(_texture, new Rectangle(0, 0, Width, Height),new Rectangle(currentFrame*frameWidth,0, frameWidth, frameHeight), Color);			
 				break;
 			case Orientation.vertical:
-				spriteRenderer.Draw(_texture, new Rectangle(0, 0, Width, Height),new Rectangle(0, (int)(currentFrame*frameHeight), frameWidth, frameHeight), Color);			
+				spriteRenderer.Draw(_texture, new Rectangle(0, 0, Width, Height),new Rectangle(0, currentFrame*frameHeight, frameWidth, frameHeight), Color);			
 				break;
 			}
 		}
@@ -285,12 +285,12 @@ namespace Indiefreaks.Xna.Rendering.Gui
 			case Orientation.horizontal:
 				// Integer division drops any leftover pixels. Example: a 100 pixel wide sheet with
 				// 3 frames uses 33 pixel frames.
-				frameWidth = (int)(_texture.Width/frameCount);
+				frameWidth = _texture.Width/frameCount;
 				frameHeight = _texture.Height;
 				break;
 			case Orientation.vertical:
 				frameWidth = _texture.Width;
-				frameHeight = (int)(_texture.Height/frameCount);
+				frameHeight = _texture.Height/frameCount;
 				break;
 			}
 			// Scale dimensions

@@ -126,7 +126,7 @@ namespace Indiefreaks.Xna.Rendering.Gui
 				if (input.Buttons.A.IsReleased)
 					_focusableControls[_focusedControlIndex].OnClicked();
 
-				var oldFocusedControlIndex = _focusedControlIndex;
+				var newFocusedControlIndex = _focusedControlIndex;
 
 				// Vertical stick input takes priority, so a diagonal push never moves focus
 				// sideways.
@@ -136,7 +136,7 @@ namespace Indiefreaks.Xna.Rendering.Gui
 					// then again each time InputSensibility seconds build up while it is held.
 					if (_movementSleep.Equals(0.0f) || _movementSleep >= InputSensibility)
 					{
-						_focusableControls[oldFocusedControlIndex].OnInputUp();
+						_focusableControls[newFocusedControlIndex].OnInputUp();
 						_movementSleep = 0.0f;
 					}
 					_movementSleep += (float)gameTime.ElapsedGameTime.TotalSeconds;
@@ -145,7 +145,7 @@ namespace Indiefreaks.Xna.Rendering.Gui
 				{
 					if (_movementSleep.Equals(0.0f) || _movementSleep >= InputSensibility)
 					{
-						_focusableControls[oldFocusedControlIndex].OnInputDown();
+						_focusableControls[newFocusedControlIndex].OnInputDown();
 						_movementSleep = 0.0f;
 					}
 					_movementSleep += (float)gameTime.ElapsedGameTime.TotalSeconds;
@@ -156,10 +156,10 @@ namespace Indiefreaks.Xna.Rendering.Gui
 					{
 						// Focus is clamped at the ends instead of wrapping; at the last control
 						// the index stays put and focus does not change.
-						oldFocusedControlIndex = oldFocusedControlIndex + 1;
-						if (oldFocusedControlIndex > _focusableControls.Count - 1)
+						newFocusedControlIndex = newFocusedControlIndex + 1;
+						if (newFocusedControlIndex > _focusableControls.Count - 1)
 						{
-							oldFocusedControlIndex = _focusableControls.Count - 1;
+							newFocusedControlIndex = _focusableControls.Count - 1;
 						}
 						// The right-input notice goes to the control that had focus before the
 						// move, because the focused index is only updated below.
@@ -172,10 +172,10 @@ namespace Indiefreaks.Xna.Rendering.Gui
 				{
 					if (_movementSleep.Equals(0.0f) || _movementSleep >= InputSensibility)
 					{
-						oldFocusedControlIndex = oldFocusedControlIndex - 1;
-						if (oldFocusedControlIndex < 0)
+						newFocusedControlIndex = newFocusedControlIndex - 1;
+						if (newFocusedControlIndex < 0)
 						{
-							oldFocusedControlIndex = 0;
+							newFocusedControlIndex = 0;
 						}
 						_focusableControls[_focusedControlIndex].OnInputLeft();
 						_movementSleep = 0.0f;
@@ -187,10 +187,10 @@ namespace Indiefreaks.Xna.Rendering.Gui
 
 				// Focus moves only when the clamped index changed, so the old control loses focus
 				// before the new one gains it.
-				if (oldFocusedControlIndex != _focusedControlIndex)
+				if (newFocusedControlIndex != _focusedControlIndex)
 				{
 					_focusableControls[_focusedControlIndex].LoseFocus();
-					_focusedControlIndex = oldFocusedControlIndex;
+					_focusedControlIndex = newFocusedControlIndex;
 					_focusableControls[_focusedControlIndex].SetFocus();
 				}
 			}
